@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace Minolio.SoundProcessor.View.Components
 {
-    using View.Primitives;
+    using Minolio.SoundProcessor.View.Primitives;
     internal class AutoPauseTrackBar : TrackBar
     {
         #region FIELDS

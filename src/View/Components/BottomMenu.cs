@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 namespace Minolio.SoundProcessor.View.Components
 {
-    using View.Primitives;
+    using Minolio.SoundProcessor.View.Primitives;
     using Properties;
     internal class BottomMenu : ToolStrip
     {

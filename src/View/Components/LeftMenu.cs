@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Minolio.SoundProcessor.View.Primitives;
-using Minolio.SoundProcessor.Modeling;
 
 namespace Minolio.SoundProcessor.View.Components
 {

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Minolio.SoundProcessor.Modeling;
 
 namespace Minolio.SoundProcessor.View.Components
 {

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Minolio.SoundProcessor.View.Primitives;
-using Minolio.SoundProcessor.Modeling;
 
 namespace Minolio.SoundProcessor.View.Components
 {

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Minolio.SoundProcessor.Common.Handlers;
+using static Minolio.SoundProcessor.Common.Handlers;
 
 namespace Minolio.SoundProcessor.View.Primitives {
   /// <summary>

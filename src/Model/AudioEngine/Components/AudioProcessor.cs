@@ -1,5 +1,4 @@
-using Minolio.SoundProcessor.AppServices;
-using Minolio.SoundProcessor.Common.Handlers;
+using static Minolio.SoundProcessor.Common.Handlers;
 using Minolio.SoundProcessor.Model.AudioEngine.Components;
 
 namespace Minolio.SoundProcessor.Model.AudioEngine.Components

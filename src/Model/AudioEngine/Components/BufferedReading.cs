@@ -1,5 +1,5 @@
 using Minolio.SoundProcessor.Model.AudioEngine;
-using Minolio.SoundProcessor.Common.Handlers;
+using static Minolio.SoundProcessor.Common.Handlers;
 using System;
 using Un4seen.Bass;
 
