@@ -7,38 +7,38 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 	/// is closed and every write is ignored.
 	/// </summary>
 	class FlacWriter : AudioStreamWriter, IDisposable {
-		int context;
+		IntPtr context;
 		int[] buffer = null;
 		byte[] buffer8 = null;
 		short[] buffer16 = null;
 
 		#region flac
 		[DllImport("LibFlac")]
-		private static extern int FLAC__stream_encoder_new();
+		private static extern IntPtr FLAC__stream_encoder_new();
 
 		[DllImport("LibFlac")]
-		private static extern bool FLAC__stream_encoder_finish(int context);
+		private static extern bool FLAC__stream_encoder_finish(IntPtr context);
 
 		[DllImport("LibFlac")]
-		private static extern bool FLAC__stream_encoder_delete(int context);
+		private static extern bool FLAC__stream_encoder_delete(IntPtr context);
 
 		[DllImport("LibFlac")]
-		private static extern bool FLAC__stream_encoder_set_channels(int context, int value);
+		private static extern bool FLAC__stream_encoder_set_channels(IntPtr context, int value);
 
 		[DllImport("LibFlac")]
-		private static extern bool FLAC__stream_encoder_set_bits_per_sample(int context, int value);
+		private static extern bool FLAC__stream_encoder_set_bits_per_sample(IntPtr context, int value);
 
 		[DllImport("LibFlac")]
-		private static extern bool FLAC__stream_encoder_set_sample_rate(int context, int value);
+		private static extern bool FLAC__stream_encoder_set_sample_rate(IntPtr context, int value);
 
 		[DllImport("LibFlac")]
-		private static extern bool FLAC__stream_encoder_set_compression_level(int context, int value);
+		private static extern bool FLAC__stream_encoder_set_compression_level(IntPtr context, int value);
 
 		[DllImport("LibFlac", CharSet = CharSet.Ansi)]
-		private static extern int FLAC__stream_encoder_init_file(int context, [MarshalAs(UnmanagedType.LPStr)] string file, int progressCallBack, int userData);
+		private static extern int FLAC__stream_encoder_init_file(IntPtr context, [MarshalAs(UnmanagedType.LPStr)] string file, IntPtr progressCallBack, IntPtr userData);
 
 		[DllImport("LibFlac")]
-		private static extern bool FLAC__stream_encoder_process_interleaved(int context, int[] buffer, int samples);
+		private static extern bool FLAC__stream_encoder_process_interleaved(IntPtr context, int[] buffer, int samples);
 		#endregion
 
 
@@ -52,11 +52,11 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 			FLAC__stream_encoder_set_bits_per_sample(context, bitDepth);
 			FLAC__stream_encoder_set_sample_rate(context, sampleRate);
 			FLAC__stream_encoder_set_compression_level(context, 5);
-			FLAC__stream_encoder_init_file(context, path, 0, 0);
+			FLAC__stream_encoder_init_file(context, path, IntPtr.Zero, IntPtr.Zero);
 		}
 
 		void write(byte[] data, int length) {
-			if (context == 0) return;
+			if (context == IntPtr.Zero) return;
 
 			// The int buffer is reallocated only when the block length changes, so blocks of the
 			// same size reuse it.
@@ -72,7 +72,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 		}
 
 		void write(short[] data, int length) {
-			if (context == 0) return;
+			if (context == IntPtr.Zero) return;
 
 			if (buffer == null || buffer.Length != length) buffer = new int[length];
 			Array.Copy(data, buffer, length);
@@ -80,7 +80,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 		}
 
 		public override void Write(float[] data, int length) {
-			if (context == 0) return;
+			if (context == IntPtr.Zero) return;
 
 			if (bitDepth <= 8) {
 				if (buffer8 == null || buffer8.Length != length) buffer8 = new byte[length];
@@ -89,6 +89,13 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 					buffer8[i] = (byte)((data[i] + 1f) / 2f * 255f);
 				}
 				write(buffer8, length);
+			}
+			else if (bitDepth > 16) {
+				// Deeper samples go to the encoder at their own depth: -1..1 scales to its full range.
+				if (buffer == null || buffer.Length != length) buffer = new int[length];
+				double scale = (1L << (bitDepth - 1)) - 1;
+				for (int i = 0; i < length; ++i) buffer[i] = (int)(data[i] * scale);
+				FLAC__stream_encoder_process_interleaved(context, buffer, length / channels);
 			}
 			else {
 				if (buffer16 == null || buffer16.Length != length) buffer16 = new short[length];
@@ -106,10 +113,10 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 		/// second Dispose do nothing.
 		/// </summary>
 		public override void Dispose() {
-			if (context == 0) return;
+			if (context == IntPtr.Zero) return;
 			FLAC__stream_encoder_finish(context);
 			FLAC__stream_encoder_delete(context);
-			context = 0;
+			context = IntPtr.Zero;
 		}
 	}
 }
