@@ -6,6 +6,7 @@ using Minolio.SoundProcessor.Model.Primitives;
 using Xunit;
 
 namespace Minolio.SoundProcessor.Tests {
+	[Collection("Settings")]
 	public class ModelComponentsTests {
 		[Fact]
 		public void SettingsSavedAreLoadedBack() {

@@ -83,6 +83,22 @@ namespace Minolio.SoundProcessor.Model
 
 		#region Constructors
 
+		/// <summary>
+		/// Log lines go to Settings.LogFilePath, the file the About dialog links to. Other
+		/// processes of the program ("open in new window") write to it as well.
+		/// </summary>
+		static Model()
+		{
+			var appender = new log4net.Appender.FileAppender
+			{
+				File = new Settings().LogFilePath,
+				LockingModel = new log4net.Appender.FileAppender.MinimalLock(),
+				Layout = new log4net.Layout.PatternLayout("%date [%thread] %-5level %logger %ndc - %message%newline")
+			};
+			appender.ActivateOptions();
+			BasicConfigurator.Configure(appender);
+		}
+
 		public Model()
 		{
 			Application.ThreadException				+= (sender, e) => unhandledException(e.Exception);
@@ -124,7 +140,7 @@ namespace Minolio.SoundProcessor.Model
 							break;
 						}
 					}
-					if (Culture == null) Culture = Resources.Cultures["en-us"];
+					if (Culture == null) Culture = Resources.Cultures["en-US"];
 				}
 			}
 			else Culture = Resources.Cultures[Settings.CultureName];
@@ -147,7 +163,7 @@ namespace Minolio.SoundProcessor.Model
 				{
 					StartInfo =
 					{
-						FileName  = $"\"{Assembly.GetExecutingAssembly().Location}\"",
+						FileName  = Assembly.GetExecutingAssembly().Location,
 						Arguments = Utils.ArgumentsToString(path, activeRegionIndex, activeRegionLength, pauseMarkers, true)
 					}
 				}.Start();
@@ -288,6 +304,9 @@ namespace Minolio.SoundProcessor.Model
 		{
 			long newActiveRegionIndex = (long) (audioInfo.ActiveRegionIndex + selectionStart * audioInfo.ActiveRegionLength);
 			long newActiveRegionLength = (long) ((selectionStop - selectionStart) * audioInfo.ActiveRegionLength);
+			// Regions start and end on whole frames, as stream positions do.
+			newActiveRegionIndex -= newActiveRegionIndex % audioInfo.Channels;
+			newActiveRegionLength -= newActiveRegionLength % audioInfo.Channels;
 
 			LoadFile(audioInfo.FileName, newActiveRegionIndex, newActiveRegionLength, pauseDetector.PauseMarkers);
 		}

@@ -354,7 +354,7 @@ namespace Minolio.SoundProcessor.View {
       // The handler is written for any ToolStripItem sender, but it only acts on the model when
       // the sender is toMonoButton.
       if(button == toMonoButton)
-        model.RemovingSideTones(isChecked);
+        model.ToMonoSideTones(isChecked);
     }
 
     private void wavePanel_OpenSelectionInNewForm(

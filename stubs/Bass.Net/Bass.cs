@@ -284,7 +284,8 @@ namespace Un4seen.Bass
             lock (channel.Lock)
             {
                 int sync = Interlocked.Increment(ref nextHandle);
-                channel.Syncs.Add(Tuple.Create(param / sizeof(float), proc, user, sync));
+                long position = param / sizeof(float);
+                channel.Syncs.Add(Tuple.Create(position - position % channel.Decoder.Channels, proc, user, sync));
                 return sync;
             }
         }
