@@ -23,6 +23,8 @@ namespace Minolio.SoundProcessor.Tests {
 		public App(bool keepSettings, params string[] args) {
 			if (!keepSettings) System.IO.File.Delete(new Model.Components.Settings().SettingsPath);
 			ui = new Thread(() => {
+				// A system language that has no language file: the program falls back to English.
+				Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 				using (Model = new Model.Model()) {
 					View = new View.View();
 					View.Load += (sender, e) => Model.Init(View, args);
@@ -44,6 +46,9 @@ namespace Minolio.SoundProcessor.Tests {
 
 		/// <summary>One of the window's controls, by its field name.</summary>
 		public T Get<T>(string name) => (T)(typeof(View.MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) ?? typeof(View.View).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)).GetValue(View);
+
+		/// <summary>A part of Mono's file dialog: its file name box, its open or save button...</summary>
+		public static T DialogPart<T>(FileDialog dialog, string name) => (T)typeof(FileDialog).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
 
 		/// <summary>A private field of any object.</summary>
 		public static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);

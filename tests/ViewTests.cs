@@ -88,13 +88,12 @@ namespace Minolio.SoundProcessor.Tests {
 		public void FileOpenLoadsTheChosenFile() {
 			using (var app = new App("--hideInit")) {
 				var dialog = app.Get<OpenFileDialog>("openFileDialog");
-				Func<string, object> part = name => typeof(FileDialog).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog);
 				app.Open(app.Menu.OpenFileItem);
-				Assert.Equal("All supported files", app.On(() => ((ComboBox)part("fileTypeComboBox")).Text));
+				Assert.Equal("All supported files", app.On(() => App.DialogPart<ComboBox>(dialog, "fileTypeComboBox").Text));
 
 				app.Do(() => {
-					((ComboBox)part("fileNameComboBox")).Text = Recording;
-					((Button)part("openSaveButton")).PerformClick();
+					App.DialogPart<ComboBox>(dialog, "fileNameComboBox").Text = Recording;
+					App.DialogPart<Button>(dialog, "openSaveButton").PerformClick();
 				});
 				app.WaitIdle();
 
@@ -224,10 +223,12 @@ namespace Minolio.SoundProcessor.Tests {
 				Assert.Equal(0, app.On(() => wave.SelectionStop));
 				Assert.False(app.On(() => app.Get<ContextMenuStrip>("selectionMenu").Visible));
 
-				app.Mouse(wave, "OnMouseDown", width / 4);
+				// A start that falls inside a stereo frame.
+				int from = Enumerable.Range(width / 4, width / 4).First(x => (long)(x / (float)width * (8000L * 12 * 2)) % 2 == 1);
+				app.Mouse(wave, "OnMouseDown", from);
 				app.Mouse(wave, "OnMouseMove", width / 2);
 				app.Mouse(wave, "OnMouseUp", width * 3 / 4);
-				Assert.Equal(0.25f, app.On(() => wave.SelectionStart), 2);
+				Assert.Equal(from / (float)width, app.On(() => wave.SelectionStart));
 				Assert.Equal(0.75f, app.On(() => wave.SelectionStop), 2);
 				Assert.True(app.On(() => app.Get<ContextMenuStrip>("selectionMenu").Visible));
 
@@ -240,7 +241,8 @@ namespace Minolio.SoundProcessor.Tests {
 					var arguments = File.ReadAllText("/proc/" + child.Id + "/cmdline").Split('\0');
 					Assert.Contains("--hideInit", arguments);
 					Assert.Equal(Recording, arguments[Array.IndexOf(arguments, "-filepath") + 1]);
-					Assert.Equal((long)(start * 8000 * 12) * 2, long.Parse(arguments[Array.IndexOf(arguments, "-activeRegionIndex") + 1]));
+					// The region starts on a whole stereo frame.
+					Assert.Equal((long)(start * (8000L * 12 * 2)) - 1, long.Parse(arguments[Array.IndexOf(arguments, "-activeRegionIndex") + 1]));
 					// The second process is still running with its window after a while.
 					Thread.Sleep(3000);
 					Assert.False(child.HasExited);
@@ -333,15 +335,27 @@ namespace Minolio.SoundProcessor.Tests {
 			using (var app = new App(Recording, "--hideInit")) {
 				app.WaitIdle();
 				var dialog = app.Get<SaveFileDialog>("saveFileDialog");
-				app.Do(() => dialog.FileName = path);
-				var ok = new CancelEventArgs();
-				app.View.BeginInvoke(new Action(() => app.Raise(dialog, "OnFileOk", ok)));
-				var question = app.WaitForDialog();
-				Assert.Equal("The file \"" + path + "\" already exists. Overwrite it?", app.TextOf(question));
-				app.Click(question, "Cancel");
-				Engine.WaitUntil(() => ok.Cancel, 2);
+				var saving = app.Open(app.Menu.SaveFileItem);
+				Func<Form> choose = () => {
+					app.View.BeginInvoke(new Action(() => {
+						App.DialogPart<ComboBox>(dialog, "fileNameComboBox").Text = path;
+						App.DialogPart<Button>(dialog, "openSaveButton").PerformClick();
+					}));
+					Form question = null;
+					Engine.WaitUntil(() => (question = app.On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != saving && f != app.View && f.Visible && f.Modal))) != null);
+					return question;
+				};
 
-				app.Model.SaveFile(path);
+				// Cancel keeps the save dialog open and the old file as it was.
+				var overwrite = choose();
+				Assert.Equal("The file \"" + path + "\" already exists. Overwrite it?", app.TextOf(overwrite));
+				app.Click(overwrite, "Cancel");
+				Engine.WaitUntil(() => !app.On(() => overwrite.Visible));
+				Assert.True(app.On(() => saving.Visible));
+				Assert.Equal("old", File.ReadAllText(path));
+
+				app.Click(choose(), "OK");
+				Engine.WaitUntil(() => !app.On(() => saving.Visible));
 				Engine.WaitUntil(() => app.Part<AudioWriter>("audioWriter").Idle && app.On(() => app.Menu.SaveFileItem.Enabled));
 			}
 			using (var engine = new Engine(path)) {

@@ -290,13 +290,6 @@ namespace Un4seen.Bass
             }
         }
 
-        public static bool BASS_ChannelRemoveSync(int handle, int sync)
-        {
-            var channel = get(handle);
-            if (channel == null) return false;
-            lock (channel.Lock) return channel.Syncs.RemoveAll(s => s.Item4 == sync) > 0;
-        }
-
         public static bool BASS_ChannelPlay(int handle, bool restart)
         {
             var channel = get(handle);

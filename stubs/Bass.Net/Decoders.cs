@@ -24,7 +24,16 @@ namespace Un4seen.Bass
         public abstract void Seek(long frame);
 
         /// <summary>Reads up to count floats (whole frames); returns how many were read.</summary>
-        public abstract int Read(float[] buffer, int offset, int count);
+        public int Read(float[] buffer, int offset, int count)
+        {
+            int total = 0, read;
+            while (total < count && (read = ReadSome(buffer, offset + total, count - total)) > 0)
+                total += read;
+            return total;
+        }
+
+        /// <summary>Reads at least one float unless the file has ended.</summary>
+        protected abstract int ReadSome(float[] buffer, int offset, int count);
 
         public abstract void Dispose();
 
@@ -63,13 +72,7 @@ namespace Un4seen.Bass
 
         public override void Seek(long frame) => reader.Position = frame * reader.WaveFormat.BlockAlign;
 
-        public override int Read(float[] buffer, int offset, int count)
-        {
-            int total = 0, read;
-            while (total < count && (read = samples.Read(buffer, offset + total, count - total)) > 0)
-                total += read;
-            return total;
-        }
+        protected override int ReadSome(float[] buffer, int offset, int count) => samples.Read(buffer, offset, count);
 
         public override void Dispose() => reader.Dispose();
     }
@@ -111,13 +114,7 @@ namespace Un4seen.Bass
 
         public override void Seek(long frame) => file.Position = frame * Channels * sizeof(float);
 
-        public override int Read(float[] buffer, int offset, int count)
-        {
-            int total = 0, read;
-            while (total < count && (read = file.ReadSamples(buffer, offset + total, count - total)) > 0)
-                total += read;
-            return total;
-        }
+        protected override int ReadSome(float[] buffer, int offset, int count) => file.ReadSamples(buffer, offset, count);
 
         public override void Dispose() => file.Dispose();
     }
@@ -209,7 +206,7 @@ namespace Un4seen.Bass
             }
         }
 
-        public override int Read(float[] buffer, int offset, int count)
+        protected override int ReadSome(float[] buffer, int offset, int count)
         {
             int total = 0;
             while (total < count)
