@@ -54,12 +54,23 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
         }
 
         /// <summary>
-        /// Levels 0..1 of what is playing; the packed level holds left in its low word and right
-        /// in its high word.
+        /// Levels 0..1 of what is playing.
         /// </summary>
-        public float LeftLevel => Math.Max(0, Bass.BASS_ChannelGetLevel(audioStream)) % 65536 / 32768f;
+        public float LeftLevel => level % 65536 / 32768f;
 
-        public float RightLevel => Math.Max(0, Bass.BASS_ChannelGetLevel(audioStream)) / 65536 / 32768f;
+        public float RightLevel => level / 65536 / 32768f;
+
+        /// <summary>
+        /// Left in the low word, right in the high word, each 0..32768; 0 on error.
+        /// </summary>
+        long level
+        {
+            get
+            {
+                int packed = Bass.BASS_ChannelGetLevel(audioStream);
+                return packed == -1 ? 0 : (uint)packed;
+            }
+        }
 
         /// <summary>
         /// Starts at the region's start when the position lies outside the region, or when already
