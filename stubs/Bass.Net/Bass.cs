@@ -103,7 +103,6 @@ namespace Un4seen.Bass
             playing = false;
             var thread = player;
             if (thread != null && thread != Thread.CurrentThread) thread.Join();
-            LeftLevel = RightLevel = 0;
         }
 
         void playLoop(int handle)
@@ -124,7 +123,6 @@ namespace Un4seen.Bass
                     if (read == 0)
                     {
                         playing = false;
-                        LeftLevel = RightLevel = 0;
                         break;
                     }
                     float left = 0, right = 0;
