@@ -32,10 +32,15 @@ namespace Minolio.SoundProcessor.Tests {
 		}
 
 		[Fact]
-		public void AFileWithNoDateHasNoStartAndAnAiffDecodes() {
-			var path = Path.Combine(Engine.Folder, "plain.aiff");
-			using (var writer = new NAudio.Wave.AiffFileWriter(path, new NAudio.Wave.WaveFormat(8000, 24, 1)))
+		public void AFileWithNoDateHasNoStartAndAnAiffAndAnExtensibleWavDecode() {
+			var aiff = Path.Combine(Engine.Folder, "plain.aiff");
+			using (var writer = new NAudio.Wave.AiffFileWriter(aiff, new NAudio.Wave.WaveFormat(8000, 24, 1)))
 				writer.WriteSamples(Engine.Signal(8000, 1, Tone), 0, 8000);
+			// A WAV over 16 bits as recorders write it: the extensible format tag, PCM inside.
+			var extensible = Path.Combine(Engine.Folder, "extensible.wav");
+			using (var writer = new NAudio.Wave.WaveFileWriter(extensible, new NAudio.Wave.WaveFormatExtensible(8000, 24, 1)))
+				writer.WriteSamples(Engine.Signal(8000, 1, Tone), 0, 8000);
+			foreach (var path in new[] { aiff, extensible })
 			using (var engine = new Engine(path)) {
 				Assert.Null(engine.Info.InitialDate);
 				Assert.Equal(24, engine.Info.BitDepth);

@@ -63,7 +63,13 @@ namespace Un4seen.Bass
         public WaveStreamDecoder(WaveStream reader)
         {
             this.reader = reader;
-            samples = reader.ToSampleProvider();
+            var format = reader.WaveFormat;
+            // An extensible header is read as its sub-format, whose GUID starts at byte 6 of the
+            // extra data with the plain format tag (PCM or IEEE float).
+            if (format.Encoding == WaveFormatEncoding.Extensible)
+                format = WaveFormat.CreateCustomFormat((WaveFormatEncoding)BitConverter.ToUInt16(((WaveFormatExtraData)format).ExtraData, 6),
+                    format.SampleRate, format.Channels, format.AverageBytesPerSecond, format.BlockAlign, format.BitsPerSample);
+            samples = (format == reader.WaveFormat ? reader : new RawSourceWaveStream(reader, format)).ToSampleProvider();
             Channels = reader.WaveFormat.Channels;
             SampleRate = reader.WaveFormat.SampleRate;
             OriginalBits = reader.WaveFormat.BitsPerSample;
@@ -181,7 +187,7 @@ namespace Un4seen.Bass
             // FLAC__FrameHeader: blocksize, sample_rate, channels, channel_assignment, bits_per_sample.
             int blockSize = Marshal.ReadInt32(frame, 0);
             int channels = Marshal.ReadInt32(frame, 8);
-            float scale = 1f / (1 << (Marshal.ReadInt32(frame, 16) - 1));
+            float scale = 1f / (1L << (Marshal.ReadInt32(frame, 16) - 1));
             var planes = new int[channels][];
             for (int c = 0; c < channels; c++)
             {
