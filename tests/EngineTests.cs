@@ -124,9 +124,11 @@ namespace Minolio.SoundProcessor.Tests {
 		}
 
 		[Fact]
-		public void NoiseRemovalTrainedOnPausesQuietsTheNoise() {
+		public void NoiseRemovalTrainedOnPausesQuietsTheNoiseAndKeepsTheTone() {
 			var random = new Random(1);
-			var path = Engine.MakeWav("noise.wav", 8000, 16, 1, Engine.Signal(8000 * 12, 1, (i, c) => 0.05f * (float)(random.NextDouble() - 0.5)));
+			// A tone from 6 s to 10.5 s sounds over the end of the pause search's first step (10 s).
+			var path = Engine.MakeWav("noise.wav", 8000, 16, 1, Engine.Signal(8000 * 12, 1, (i, c) =>
+				0.05f * (float)(random.NextDouble() - 0.5) + (i >= 48000 && i < 84000 ? Tone(i, c) / 2 : 0)));
 			using (var engine = new Engine(path)) {
 				engine.PauseDetector.PerformDetectingPauses();
 				Engine.WaitUntil(() => engine.PauseDetector.Idle);
@@ -138,7 +140,8 @@ namespace Minolio.SoundProcessor.Tests {
 				engine.FileProcessing.BufferedReading.Init(8000 * 5, 2048);
 				var cleaned = engine.ReadRegion();
 
-				Assert.True(Rms(cleaned, 8000, 88000) < Rms(original, 8000, 88000) / 4);
+				Assert.True(Rms(cleaned, 8000, 40000) < Rms(original, 8000, 40000) / 4);
+				Assert.True(Rms(cleaned, 56000, 72000) > Rms(original, 56000, 72000) / 2);
 			}
 		}
 

@@ -61,6 +61,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 
 				var winSize = (int)(Constants.FftWinSize * info.Channels);
 				float[] window = new float[winSize];
+				float[] quietest = new float[winSize];
 
 				float min = float.MaxValue;
 				long mark = -1;
@@ -91,6 +92,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 						if (level < min && winCounter >= winLimit) {
 							min = level;
 							mark = i;
+							Array.Copy(window, quietest, window.Length);
 						}
 						++winCounter;
 
@@ -99,7 +101,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 
 							// A step where no window passed winLimit adds a mark of -1.
 							PauseMarkers.Add(mark);
-							OnPauseDetected(window, window.Length, mark);
+							OnPauseDetected(quietest, quietest.Length, mark);
 							mark = -1;
 							min = float.MaxValue;
 						}
