@@ -71,16 +71,21 @@ namespace Minolio.SoundProcessor.Tests {
 
 		[Fact]
 		public void ADroppedFileLoadsAndTheStatusBarShowsItsProgress() {
-			var longRecording = Engine.MakeWav("long.wav", 8000, 16, 1, Engine.Signal(8000 * 300, 1, Tone));
 			using (var app = new App("--hideInit")) {
-				var statuses = new List<string>();
-				app.Do(() => app.Get<ToolStripStatusLabel>("statusLabel").TextChanged += (sender, e) => statuses.Add(((ToolStripItem)sender).Text));
-				app.Drop(longRecording);
+				app.Drop(Recording);
 				app.WaitIdle();
-				Engine.WaitUntil(() => Status(app) == "", 2);
+				Assert.StartsWith("\"" + Recording + "\" [00:00:00 - 00:00:12]", app.On(() => app.View.Text));
 
-				Assert.StartsWith("\"" + longRecording + "\" [00:00:00 - 00:05:00]", app.On(() => app.View.Text));
-				Assert.Contains(statuses, s => s.StartsWith("Building peaks ") && s.EndsWith("%"));
+				// A rebuild of the peaks is held at its start until the status bar has shown its progress.
+				var shown = new ManualResetEvent(false);
+				app.Do(() => app.Get<ToolStripStatusLabel>("statusLabel").TextChanged += (sender, e) => {
+					var status = ((ToolStripItem)sender).Text;
+					if (status.StartsWith("Building peaks ") && status.EndsWith("%")) shown.Set();
+				});
+				app.Part<PeaksBuilder>("peaksBuilder").Begin += (sender, e) => shown.WaitOne(10000);
+				app.Click("agcButton");
+				app.WaitIdle();
+				Assert.True(shown.WaitOne(0));
 			}
 		}
 
