@@ -431,6 +431,9 @@ namespace Minolio.SoundProcessor.Tests {
 			using (var app = new App(true, "--hideInit")) {
 				Assert.Equal("ru-RU", app.Model.Culture.Name);
 				Assert.Equal(new System.Drawing.Size(640, 480), app.On(() => app.View.Size));
+				// Started at that size, the window takes the clicks and keys that Mono's X11 driver hands it.
+				var isEnabled = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("IsEnabled", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+				Assert.True((bool)app.On(() => isEnabled.Invoke(null, new object[] { app.View.Handle })));
 			}
 		}
 	}

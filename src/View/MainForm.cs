@@ -100,6 +100,9 @@ namespace Minolio.SoundProcessor.View
             // Docking goes from the last control added to the first: the menu ends up on top.
             Controls.AddRange(new Control[] { waveCanvas, axisCanvas, processingControl, playbackControl, mainMenu, statusStrip });
             MainMenuStrip = mainMenu;
+            // Load, where the model starts its thread, must find the window's thread set: else
+            // Mono runs the model's Invoke calls on that thread while the handle is still made.
+            CreateHandle();
         }
 
         private void axisCanvas_Mouse(object sender, MouseEventArgs e)
