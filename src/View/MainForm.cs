@@ -76,8 +76,6 @@ namespace Minolio.SoundProcessor.View
                 agcButton, new Primitives.ToolStripControlHost(agcTrackBar), agcDisableButton });
             selectionMenu.Items.Add(openInNewWindowItem);
             statusStrip.Items.Add(statusLabel);
-            // Mono doesn't repaint the strip when the label's text becomes empty.
-            statusLabel.TextChanged += (sender, e) => statusStrip.Invalidate();
 
             axisCanvas.MouseDown += axisCanvas_Mouse;
             axisCanvas.MouseMove += axisCanvas_Mouse;

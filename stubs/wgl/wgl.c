@@ -7,7 +7,9 @@
 #include <GL/glx.h>
 #include <stdlib.h>
 
-typedef struct { Window window; XVisualInfo *visual; } DeviceContext;
+/* Drawing goes to a GLX window on the control's window, made anew when its size changes: Mesa's
+ * software GLX sizes a drawable's buffers only when it is made or after a swap. */
+typedef struct { Window window; XVisualInfo *visual; GLXWindow drawable; unsigned width, height; } DeviceContext;
 
 static Display *display;
 
@@ -25,6 +27,7 @@ DeviceContext *GetDC(Window window) {
 
 int ReleaseDC(Window window, DeviceContext *dc) {
     if (!dc) return 0;
+    if (dc->drawable) glXDestroyWindow(display, dc->drawable);
     if (dc->visual) XFree(dc->visual);
     free(dc);
     return 1;
@@ -48,7 +51,7 @@ int SetPixelFormat(DeviceContext *dc, int format, void *descriptor) {
 int SwapBuffers(DeviceContext *dc) {
     if (!dc) return 0;
     glFlush();
-    glXSwapBuffers(display, dc->window);
+    glXSwapBuffers(display, dc->drawable);
     return 1;
 }
 
@@ -57,8 +60,25 @@ GLXContext wglCreateContext(DeviceContext *dc) {
 }
 
 int wglMakeCurrent(DeviceContext *dc, GLXContext context) {
+    Window root;
+    int x, y, count, i, id;
+    unsigned width, height, border, depth;
     if (!get_display()) return 0;
-    return dc ? glXMakeCurrent(display, dc->window, context) : glXMakeCurrent(display, None, NULL);
+    if (!dc) return glXMakeCurrent(display, None, NULL);
+    if (!XGetGeometry(display, dc->window, &root, &x, &y, &width, &height, &border, &depth)) return 0;
+    if (!dc->drawable || width != dc->width || height != dc->height) {
+        GLXFBConfig *configs = glXGetFBConfigs(display, dc->visual->screen, &count);
+        glXMakeCurrent(display, None, NULL);
+        if (dc->drawable) glXDestroyWindow(display, dc->drawable);
+        dc->drawable = None;
+        for (i = 0; configs && i < count && !dc->drawable; i++)
+            if (!glXGetFBConfigAttrib(display, configs[i], GLX_VISUAL_ID, &id) && id == (int)dc->visual->visualid)
+                dc->drawable = glXCreateWindow(display, configs[i], dc->window, NULL);
+        if (configs) XFree(configs);
+        dc->width = width;
+        dc->height = height;
+    }
+    return glXMakeCurrent(display, dc->drawable, context);
 }
 
 int wglDeleteContext(GLXContext context) {
