@@ -98,8 +98,9 @@ namespace Minolio.SoundProcessor.View
             // Docking goes from the last control added to the first: the menu ends up on top.
             Controls.AddRange(new Control[] { waveCanvas, axisCanvas, processingControl, playbackControl, mainMenu, statusStrip });
             MainMenuStrip = mainMenu;
-            // Load, where the model starts its thread, must find the window's thread set: else
-            // Mono runs the model's Invoke calls on that thread while the handle is still made.
+            // Mono raises Load while it makes the handle, before it knows the window's thread, and
+            // runs Invoke calls from the model's thread (started in Load) on that thread. Made here,
+            // the handle is there first.
             CreateHandle();
         }
 
