@@ -135,6 +135,8 @@ namespace Minolio.SoundProcessor.GUI
                 foreach (ListViewItem l in listView.Items)
                 {
                     mark itemMark = (mark)l.Tag;
+                    if (p.Runtime.AudioSource.Info.FileName != itemMark.FileName)
+                        continue;
 
                     if (p.Runtime.AudioPlayer.ActivePlaying
                         && p.Runtime.AudioSource.Info.FileName == itemMark.FileName
@@ -259,12 +261,12 @@ namespace Minolio.SoundProcessor.GUI
                     else
                         cm.SourceIndex = mark.sourceIndex - sourceIndex;
 
-                    // The count is capped at the window length, but a mark clipped at the start
-                    // keeps its full count whenever its end falls inside the window.
+                    // The count runs from the saved start to the mark's end, capped at the
+                    // window's end.
                     if ((mark.sourceIndex + mark.sourceCount) > (sourceIndex + sourceCount))
-                        cm.SourceCount = sourceCount;
+                        cm.SourceCount = sourceCount - cm.SourceIndex;
                     else
-                        cm.SourceCount = mark.sourceCount;
+                        cm.SourceCount = mark.sourceIndex + mark.sourceCount - sourceIndex - cm.SourceIndex;
 
                     comments.Add(cm);
                 }

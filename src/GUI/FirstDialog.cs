@@ -112,7 +112,7 @@ namespace Minolio.SoundProcessor.GUI
 				#region backgroundWorker.DoWork
 				try
 				{
-					string xml = System.Text.Encoding.UTF8.GetString(webClient.DownloadData("http://vendor.example/products/recorders/sp.xml"));
+					string xml = System.Text.Encoding.UTF8.GetString(webClient.DownloadData("https://vendor.example/products/recorders/sp.xml"));
                     System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
 					xmlDocument.XmlResolver = null;
 					xmlDocument.LoadXml(xml);
@@ -202,10 +202,10 @@ namespace Minolio.SoundProcessor.GUI
 			{
 				if (new System.IO.FileInfo(advert).Length == 0)
                     throw new System.Exception("Bad adv file");
-				System.IO.FileStream fs = new System.IO.FileStream(advert,
-					System.IO.FileMode.Open, System.IO.FileAccess.Read);
+				// The image reads its stream for as long as it lives, so the stream stays open; it
+				// holds a copy of the file, which stays free for the next download.
+				System.IO.MemoryStream fs = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(advert));
 				banner.BackgroundImage = (System.Drawing.Image)System.Drawing.Image.FromStream(fs);
-				fs.Close();
 			}
 			catch (System.Exception)
 			{ 

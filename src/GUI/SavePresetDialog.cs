@@ -39,8 +39,9 @@ namespace Minolio.SoundProcessor.GUI
                                                textBox.Text = "My preset " + Global.Presets.Count;
                                            }
                                        };
-            // Escape is handled on the form and again on each button, because key events go to the
-            // focused control unless the form previews keys.
+            // Escape is handled on the form, which previews the keys of the focused text box, and
+            // again on each button.
+            this.KeyPreview = true;
             this.KeyDown += (sender, e) =>
                                 {
                                     if (e.KeyCode == Keys.Escape)

@@ -308,7 +308,11 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         comment.SourceCount = (int)(audioSource.Position - comment.SourceIndex);
                         if (comment.Comment != "")
                         {
-                            comments.Add(comment);
+                            // The form's timer reads and clears the list under the same lock.
+                            lock (this)
+                            {
+                                comments.Add(comment);
+                            }
                         }
                         if (File.Exists(fileName))
                         {
@@ -385,7 +389,11 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         comment.SourceCount = (int)(audioSource.Position - comment.SourceIndex);
                         if (comment.Comment != "")
                         {
-                            comments.Add(comment);
+                            // The form's timer reads and clears the list under the same lock.
+                            lock (this)
+                            {
+                                comments.Add(comment);
+                            }
                         }
                         if (File.Exists(fileName))
                         {

@@ -183,6 +183,12 @@ namespace Minolio.SoundProcessor.GUI.Components
 
         Pen p = new Pen(Color.Black);
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) p.Dispose();
+            base.Dispose(disposing);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             // Disabled draws in very light colours, hover (when Effects is on) in lighter colours,
@@ -314,8 +320,8 @@ namespace Minolio.SoundProcessor.GUI.Components
                 p.Color = thumbColor;
                 // The thumb line is drawn across the full control, not only the bar, in the state
                 // colour picked by OnPaint.
-                if (orientation == Orientation.Horizontal) e.Graphics.DrawLine(p, x, 1, x, ClientRectangle.Width - 2);
-                else e.Graphics.DrawLine(p, 1, x, ClientRectangle.Height - 2, x);
+                if (orientation == Orientation.Horizontal) e.Graphics.DrawLine(p, x, 1, x, ClientRectangle.Height - 2);
+                else e.Graphics.DrawLine(p, 1, x, ClientRectangle.Width - 2, x);
             }
             catch (System.Exception)
             { }
@@ -329,21 +335,20 @@ namespace Minolio.SoundProcessor.GUI.Components
         {
             if (mouseInRegion == false) return;
             if (orientation == Orientation.Vertical) count *= -1;
-            // The later checks reuse the already-updated _value, so a step that lands exactly on a
-            // bound can fire ValueChanged twice.
+            // A step past a bound stops at that bound; ValueChanged fires once.
             if ((_value + count >= minimum) & (_value + count <= maximum))
             {
                 _value += count;
                 Invalidate();
                 OnValueChanged();
             }
-            if (_value + count < minimum)
+            else if (_value + count < minimum)
             {
                 _value = minimum;
                 Invalidate();
                 OnValueChanged();
             }
-            if (_value + count > maximum)
+            else if (_value + count > maximum)
             {
                 _value = maximum;
                 Invalidate();

@@ -142,7 +142,8 @@ namespace Minolio.SoundProcessor.GUI.Components
                     if (!drawingFlag && savingFlag && !recognitionFlag)
                     {
                         // Save's result is kept for the completion step in updater_Tick, where -1
-                        // is reported as insufficient disk space.
+                        // is reported as insufficient disk space; it stays -1 when Save throws.
+                        savingResult = -1;
                         savingResult = audioEnvironment.Offtime.AudioWriter.Save(
                             (string)e.Argument,
                             this.sourceIndex,
@@ -446,20 +447,24 @@ namespace Minolio.SoundProcessor.GUI.Components
                         (float)(peaks.audioEnvironment.Offtime.AudioSource.Position - peaks.SourceIndex) / peaks.SourceCount
                     );
                     // Recognized comments are moved into the comments tool as they arrive, and the
-                    // list is cleared so no comment is added twice.
-                    if (audioEnvironment.Offtime.SpeechRecognizer.comments.Count != 0)
+                    // list is cleared so no comment is added twice. The recognizer adds to the list
+                    // under the same lock.
+                    lock (audioEnvironment.Offtime.SpeechRecognizer)
                     {
-                        foreach (var comment in audioEnvironment.Offtime.SpeechRecognizer.comments)
+                        if (audioEnvironment.Offtime.SpeechRecognizer.comments.Count != 0)
                         {
-                            Global.MainWindow.commentsTool1.AddComment(
-                                audioEnvironment,
-                                comment.Comment,
-                                comment.SourceIndex,
-                                comment.SourceCount,
-                                false
-                            );
+                            foreach (var comment in audioEnvironment.Offtime.SpeechRecognizer.comments)
+                            {
+                                Global.MainWindow.commentsTool1.AddComment(
+                                    audioEnvironment,
+                                    comment.Comment,
+                                    comment.SourceIndex,
+                                    comment.SourceCount,
+                                    false
+                                );
+                            }
+                            audioEnvironment.Offtime.SpeechRecognizer.comments.Clear();
                         }
-                        audioEnvironment.Offtime.SpeechRecognizer.comments.Clear();
                     }
                 }
             }
@@ -655,6 +660,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                 statusLabel.Text = "(" + Global.Languages[Global.LanguageIndex].WF_BuidingPeaks + ")";
                 icon.Image = Properties.Resources.Lock16x16;
                 savingFlag = false;
+                recognitionFlag = false;
                 drawingFlag = true;
                 waveCanvas.Mode = WaveCanvas.WaveCanvasMode.Drawing;
                 thread.RunWorkerAsync();
@@ -676,6 +682,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                 statusLabel.Text = "(" + Global.Languages[Global.LanguageIndex].WF_Saving + ")";
                 icon.Image = Properties.Resources.Lock16x16;
                 drawingFlag = false;
+                recognitionFlag = false;
                 savingFlag = true;
                 waveCanvas.Mode = WaveCanvas.WaveCanvasMode.Saving;
                 thread.RunWorkerAsync(path);
@@ -720,7 +727,8 @@ namespace Minolio.SoundProcessor.GUI.Components
 
         /// <summary>
         /// Stops playback, detaches the form, and asks the running job to stop according to its
-        /// flag before the timer halts and the form is disposed.
+        /// flag before the timer halts, the environment is released from the comments tool and the
+        /// form is disposed.
         /// </summary>
         public void Close()
         {
@@ -748,11 +756,14 @@ namespace Minolio.SoundProcessor.GUI.Components
             }
             // The timer is stopped before disposal so that no tick touches disposed controls.
             updater.Stop();
+            // Dispose suppresses the finalizer, so the environment is released here, on the UI thread.
+            Global.MainWindow.commentsTool1.Deactivate(audioEnvironment);
             base.Dispose();
         }
 
         /// <summary>
-        /// Releases this environment from the comments tool when the object is finalized.
+        /// Releases this environment from the comments tool when a form that was never closed is
+        /// finalized.
         /// </summary>
         ~WaveForm()
         {

@@ -53,7 +53,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 		{
             halving = false;
 
-            double range = _maxValue - _minValue;
+            double range = Math.Abs(_maxValue - _minValue);
             // A zero or near-zero range would make the logarithms below infinite, so a step of 1
             // is returned instead.
             if (Math.Abs(_maxValue - _minValue) < 4.94e-321)
@@ -252,16 +252,18 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 				endPoint.Y) * ( startPoint.Y - endPoint.Y)));
             
 			double mark = Interval(length, out halving);
+			// Ticks run from the lower to the upper value, also on a reversed axis.
+			double lower = Math.Min(_minValue, _maxValue), upper = Math.Max(_minValue, _maxValue);
 
 			double min = 0;
-			// Starts at the first multiple of the step above _minValue; the check that follows
-			// steps back one step when the value before it still lies inside the range.
-			if(_minValue > 0) 
-				min = (Math.Floor(_minValue / mark) + 1) * mark;
+			// Starts at the first multiple of the step above the lower value; the check that
+			// follows steps back one step when the value before it still lies inside the range.
+			if(lower > 0) 
+				min = (Math.Floor(lower / mark) + 1) * mark;
 			else 
-				min = -(Math.Floor(-_minValue / mark) - 1) * mark;
+				min = -(Math.Floor(-lower / mark) - 1) * mark;
 
-			if(min - mark >= _minValue) 
+			if(min - mark >= lower) 
 				min -= mark;
 
 			marks = new ArrayList();
@@ -271,7 +273,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 			double helpMark = min;
 			int s = 0;
 			// Capped at 5000 ticks so a tiny step relative to the range cannot loop forever.
-			while(helpMark <= _maxValue && (s = s + 1) < 5000) 
+			while(helpMark <= upper && (s = s + 1) < 5000) 
 			{ 
 				marks.Add(helpMark);
 				helpMark += mark;
@@ -322,9 +324,9 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 
 				if(marks.Count > 0) 
 				{ 
-					// Adds detail ticks below the first labelled tick down to _minValue.
+					// Adds detail ticks below the first labelled tick down to the lower value.
 					double current = (double)marks[0] - s2;
-					while(current > _minValue) 
+					while(current > lower) 
 					{ 
 						detaling.Add(current);
 						current -= s2;
@@ -336,7 +338,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 					for(int j = 1; j < s1; j++) 
 					{ 
 						double d = (double)marks[i] + j * s2;
-						if(d <= _maxValue) 
+						if(d <= upper) 
 							detaling.Add(d);
 					}					
 				}

@@ -168,13 +168,12 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 
                 if (orientation == Orientation.Horizontal)
                 {
-                    // The thumb line spans the clip rectangle width, so a partial repaint can draw
-                    // it shorter.
-                    e.Graphics.DrawLine(thumbPen, position, 1, position, e.ClipRectangle.Width - 2);
+                    // The thumb line spans the control's height, whatever part is repainted.
+                    e.Graphics.DrawLine(thumbPen, position, 1, position, ClientRectangle.Height - 2);
                 }
                 else
                 {
-                    e.Graphics.DrawLine(thumbPen, 1, position, e.ClipRectangle.Width - 2, position);
+                    e.Graphics.DrawLine(thumbPen, 1, position, ClientRectangle.Width - 2, position);
                 }
             }
             catch { }

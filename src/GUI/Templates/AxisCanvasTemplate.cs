@@ -75,6 +75,7 @@ namespace Minolio.SoundProcessor.GUI.Templates
                 {
                     focused = value;
 
+                    cursorBrush.Dispose();
                     cursorBrush = new SolidBrush(Color.FromArgb(175, focused ? Color.Black : Color.Silver));
 
                     Invalidate();

@@ -122,13 +122,14 @@ namespace Minolio.SoundProcessor.GUI.Templates
             if (e.Button == MouseButtons.Left)
             {
                 // Dragging with the left button resizes from the top edge: the new height grows as
-                // the cursor moves up, clamped to the minimum and maximum sizes.
+                // the cursor moves up, clamped to the minimum and maximum sizes; a maximum height
+                // of 0 sets no limit.
                 int newHeight = Height - e.Location.Y;
                 
                 if (newHeight < MinimumSize.Height)
                     newHeight = MinimumSize.Height;
                 
-                if (newHeight > MaximumSize.Height)
+                if (MaximumSize.Height > 0 && newHeight > MaximumSize.Height)
                     newHeight = MaximumSize.Height;
                 
                 Size = new Size(Size.Width, newHeight);

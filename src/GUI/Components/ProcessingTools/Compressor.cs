@@ -58,7 +58,7 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
                 audioEnvironment.Runtime.Compressor.Threshold = -(float)trackBar.Value / 10.0f;
 
                 label.Text = Global.Languages[Global.LanguageIndex].PT_Threshold + " = " + (-(float)trackBar.Value / 10.0f).ToString() + " " + Global.Languages[Global.LanguageIndex].PT_dB;
-                label.Enabled = !(trackBar.Value == audioEnvironment.Offtime.Compressor.Threshold);
+                label.Enabled = !(-(float)trackBar.Value / 10.0f == audioEnvironment.Offtime.Compressor.Threshold);
 
                 OnValueChanged();
             };

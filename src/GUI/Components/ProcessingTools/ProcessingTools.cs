@@ -142,9 +142,17 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
                         if (tag > 0)
                         {
                             // The item is removed from the menu and from Global.Presets at the
-                            // same index, which keeps the two lists aligned.
+                            // same index, which keeps the two lists aligned. Waveforms that kept
+                            // this preset lose it, and those with a later one follow the shift.
                             presetTool.PresetMenu.DropDown.Items.RemoveAt(tag);
                             Global.Presets.RemoveAt(tag);
+                            foreach (Control control in Global.MainWindow.waveFormGroup.Controls)
+                            {
+                                if (control is WaveForm && (int) control.Tag >= tag)
+                                {
+                                    control.Tag = (int) control.Tag == tag ? -1 : (int) control.Tag - 1;
+                                }
+                            }
                             resetPresetMenu();
                         }
                     };
@@ -359,8 +367,7 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
             }
             else if (wTag != -1)
             {
-                // Relies on the stored index still being valid; a preset deleted after this
-                // waveform saved its index would shift or overrun it.
+                // The stored index stays valid: deleting a preset updates every waveform's index.
                 presetTool.PresetMenu.Text = presetTool.PresetMenu.DropDown.Items[wTag].Text;
                 presetTool.PresetMenu.Tag = wTag;
                 waveForm.Tag = wTag;
