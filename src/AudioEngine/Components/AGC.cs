@@ -6,7 +6,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 {
     /// <summary>
     /// Automatic gain through the BASS_FX dampening effect. It is attached at priority 2 on each
-    /// file load and removed on unload.
+    /// file load, with the parameters set so far, and removed on unload.
     /// </summary>
     internal class AGC
     {
@@ -36,12 +36,12 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         public AGC(AudioSource audioSource)
         {
             this.audioSource = audioSource;
+            // Target 0.7, quiet level 1, rate 0.01, gain 1, delay 0.02. The effect starts on no
+            // channel, so it stays inactive until MinLevel is set below 1.
+            parameters = new BASS_BFX_DAMP(0.7f, 1f, 0.01f, 1f, 0.02f, BASSFXChan.BASS_BFX_CHANNONE);
             audioSource.LoadFile += (object sender, EventArgs e) =>
             {
                 fx = Bass.BASS_ChannelSetFX(audioSource, BASSFXType.BASS_FX_BFX_DAMP, 2);
-                // Target 0.7, quiet level 1, rate 0.01, gain 1, delay 0.02. The effect starts on
-                // no channel, so it stays inactive until MinLevel is set below 1.
-                parameters = new BASS_BFX_DAMP(0.7f, 1f, 0.01f, 1f, 0.02f, BASSFXChan.BASS_BFX_CHANNONE);
                 Bass.BASS_FXSetParameters(fx, parameters);
             };
             audioSource.UnloadFile += (object sender, EventArgs e) =>

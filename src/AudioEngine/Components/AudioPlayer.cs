@@ -8,6 +8,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 		public event System.EventHandler ReachingEnd;
 		private AudioSource audioSource;
 		private SYNCPROC syncproc;
+		private int positionSync, endingSync;
 		public bool ActivePlaying
 		{
 			get
@@ -63,8 +64,11 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 		{
 			if (audioSource != null)
 			{
-				Bass.BASS_ChannelSetSync(audioSource, BASSSync.BASS_SYNC_POS | BASSSync.BASS_SYNC_MIXTIME, end * (audioSource.Info.BitDepth / 8), syncproc, System.IntPtr.Zero);
-				Bass.BASS_ChannelSetSync(audioSource, BASSSync.BASS_SYNC_END | BASSSync.BASS_SYNC_MIXTIME, 0, syncproc, System.IntPtr.Zero);
+				// The syncs of an earlier end are removed, so only the latest end is reported.
+				Bass.BASS_ChannelRemoveSync(audioSource, positionSync);
+				Bass.BASS_ChannelRemoveSync(audioSource, endingSync);
+				positionSync = Bass.BASS_ChannelSetSync(audioSource, BASSSync.BASS_SYNC_POS | BASSSync.BASS_SYNC_MIXTIME, end * (audioSource.Info.BitDepth / 8), syncproc, System.IntPtr.Zero);
+				endingSync = Bass.BASS_ChannelSetSync(audioSource, BASSSync.BASS_SYNC_END | BASSSync.BASS_SYNC_MIXTIME, 0, syncproc, System.IntPtr.Zero);
 			}
 		}
 		private void endSync(int handle, int channel, int data, System.IntPtr user)

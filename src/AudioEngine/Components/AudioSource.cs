@@ -80,7 +80,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             if (streamHandle != 0)
                 unload();
             
-            // Tries the generic loader first and the FLAC add-on second.
+            // Tries the generic loader first and the FLAC add-on second. The float flag of an earlier
+            // 32-bit file is dropped first.
+            flag &= ~BASSFlag.BASS_SAMPLE_FLOAT;
             streamHandle = Bass.BASS_StreamCreateFile(path, 0, 0, flag);
             
             if (streamHandle == 0) 

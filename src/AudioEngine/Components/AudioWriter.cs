@@ -170,6 +170,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         }
                         catch (Exception)
                         {
+                            flacWriter.Close();
                             return -1;
                         }
 
@@ -231,6 +232,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         }
                         catch (Exception)
                         {
+                            flacWriter.Close();
                             return -1;
                         }
 
@@ -292,6 +294,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         }
                         catch (Exception)
                         {
+                            flacWriter.Close();
                             return -1;
                         }
 
@@ -382,6 +385,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         }
                         catch (Exception)
                         {
+                            wavWriter.Close();
                             return -1;
                         }
 
@@ -445,6 +449,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         }
                         catch (Exception)
                         {
+                            wavWriter.Close();
                             return -1;
                         }
 
@@ -507,6 +512,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         }
                         catch (Exception)
                         {
+                            wavWriter.Close();
                             return -1;
                         }
 

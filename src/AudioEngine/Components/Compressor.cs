@@ -33,10 +33,11 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 		public Compressor(AudioSource audioSource)
 		{
 			this.audioSource = audioSource;
+			// Each load applies the threshold set so far to the new stream's effect.
+			parameters = new BASS_BFX_COMPRESSOR2(0, 0, 3, 10, 200, BASSFXChan.BASS_BFX_CHANNONE);
 			audioSource.LoadFile += delegate
 			{
 				fx = Bass.BASS_ChannelSetFX(audioSource, BASSFXType.BASS_FX_BFX_COMPRESSOR2, 1);
-				parameters = new BASS_BFX_COMPRESSOR2(0, 0, 3, 10, 200, BASSFXChan.BASS_BFX_CHANNONE);
 				Bass.BASS_FXSetParameters(fx, parameters);
 			};
 			audioSource.UnloadFile += delegate

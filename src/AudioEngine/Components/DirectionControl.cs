@@ -280,7 +280,8 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
         /// <summary>
         /// Mean absolute value of the per-frame channel average, taken over the second half of the
-        /// block only. Channels that line up add up, so a better-aligned direction scores higher.
+        /// block only, with the 8-bit samples' offset of 128 taken off. Channels that line up add
+        /// up, so a better-aligned direction scores higher.
         /// </summary>
         private double getLevel8(byte[] data, int dataLength)
         {
@@ -292,7 +293,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 int sum = 0;
                 for (int j = 0; j < channels; j++)
                 {
-                    sum += data[i * channels + j];
+                    sum += data[i * channels + j] - 128;
                 }
                 sum = sum / channels;
                 sum = Math.Abs(sum);
@@ -355,8 +356,8 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     }
                     lastBlock8[i2] = data[(len - 1) * channels + i2];
                     // One more frame of delay, using prevBlock for the first frame, followed by
-                    // interpolation toward the next frame by t. Together these give a delay of ix
-                    // + t frames.
+                    // interpolation toward the next frame by 1 - t. Together these give a delay of
+                    // ix + t frames.
                     for (int j = len - 1; j > 0; j--)
                     {
                         data[j * channels + i2] = data[(j - 1) * channels + i2];
@@ -364,9 +365,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     data[i2] = prevBlock8[i2];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (byte)Math.Round(t * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (byte)Math.Round((1 - t) * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[(len - 1) * channels + i2] += (byte)Math.Round(t * (double)(lastBlock8[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + i2] += (byte)Math.Round((1 - t) * (double)(lastBlock8[i2] - data[(len - 1) * channels + i2]));
                 }
             }
             else
@@ -477,9 +478,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     data[i2] = prevBlock16[i2];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (short)Math.Round(t * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (short)Math.Round((1 - t) * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[(len - 1) * channels + i2] += (short)Math.Round(t * (double)(lastBlock16[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + i2] += (short)Math.Round((1 - t) * (double)(lastBlock16[i2] - data[(len - 1) * channels + i2]));
                 }
             }
             else
@@ -589,9 +590,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     data[i2] = prevBlock32[i2];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (short)Math.Round(t * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (float)((1 - t) * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[(len - 1) * channels + i2] += (short)Math.Round(t * (double)(lastBlock32[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + i2] += (float)((1 - t) * (double)(lastBlock32[i2] - data[(len - 1) * channels + i2]));
                 }
             }
             else
@@ -621,9 +622,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     lastBlock32[i2] = data[(len - 1) * channels + i2];
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] += (short)Math.Round(t * (double)(data[(j - 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (float)(t * (double)(data[(j - 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[i2] += (short)Math.Round(t * (double)(prevBlock32[i2] - data[i2]));
+                    data[i2] += (float)(t * (double)(prevBlock32[i2] - data[i2]));
                 }
             }
         }

@@ -5,42 +5,42 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 {
     /// <summary>
     /// Encodes interleaved integer samples to a FLAC file through libFLAC; the encoder handle is
-    /// kept as an int, 0 meaning closed.
+    /// kept as a pointer, zero meaning closed.
     /// </summary>
     class FlacWriter : IDisposable
     {
         #region Imports
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_new")]
-        private static extern int FLAC__stream_encoder_new();
+        private static extern IntPtr FLAC__stream_encoder_new();
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_finish")]
-        private static extern bool FLAC__stream_encoder_finish(int context);
+        private static extern bool FLAC__stream_encoder_finish(IntPtr context);
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_delete")]
-        private static extern bool FLAC__stream_encoder_delete(int context);
+        private static extern bool FLAC__stream_encoder_delete(IntPtr context);
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_set_channels")]
-        private static extern bool FLAC__stream_encoder_set_channels(int context, int value);
+        private static extern bool FLAC__stream_encoder_set_channels(IntPtr context, int value);
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_set_bits_per_sample")]
-        private static extern bool FLAC__stream_encoder_set_bits_per_sample(int context, int value);
+        private static extern bool FLAC__stream_encoder_set_bits_per_sample(IntPtr context, int value);
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_set_sample_rate")]
-        private static extern bool FLAC__stream_encoder_set_sample_rate(int context, int value);
+        private static extern bool FLAC__stream_encoder_set_sample_rate(IntPtr context, int value);
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_set_compression_level")]
-        private static extern bool FLAC__stream_encoder_set_compression_level(int context, int value);
+        private static extern bool FLAC__stream_encoder_set_compression_level(IntPtr context, int value);
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_init_file", CharSet = CharSet.Ansi)]
-        private static extern int FLAC__stream_encoder_init_file(int context, string file, int progressCallBack, int userData);
+        private static extern int FLAC__stream_encoder_init_file(IntPtr context, string file, IntPtr progressCallBack, IntPtr userData);
 
         [DllImport("LibFlac", EntryPoint = "FLAC__stream_encoder_process_interleaved")]
-        private static extern bool FLAC__stream_encoder_process_interleaved(int context, int[] buffer, int samples);
+        private static extern bool FLAC__stream_encoder_process_interleaved(IntPtr context, int[] buffer, int samples);
 
         #endregion
 
-        private int context;
+        private IntPtr context;
         private int bitDepth;
         private int channels;
         private int sampleRate;
@@ -49,7 +49,8 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
         /// <summary>
         /// Settings must be applied before init_file, since libFLAC accepts them only before
-        /// initialisation; their results are not checked.
+        /// initialisation; their results are not checked. A failed init_file leaves the writer
+        /// closed.
         /// </summary>
         public FlacWriter(string path, int channels, int sampleRate, int bitDepth)
         {
@@ -63,17 +64,21 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             res = FLAC__stream_encoder_set_sample_rate(context, sampleRate);
             // Compression level 5 is libFLAC's default balance between speed and size.
             res = FLAC__stream_encoder_set_compression_level(context, 5);
-            FLAC__stream_encoder_init_file(context, path, 0, 0);
+            if (FLAC__stream_encoder_init_file(context, path, IntPtr.Zero, IntPtr.Zero) != 0)
+            {
+                FLAC__stream_encoder_delete(context);
+                context = IntPtr.Zero;
+            }
         }
 
         public void Close()
         {
-            if (context == 0) return;
+            if (context == IntPtr.Zero) return;
             // Finish flushes remaining samples and completes the file header before the encoder is
             // deleted; Close may be called more than once.
             FLAC__stream_encoder_finish(context);
             FLAC__stream_encoder_delete(context);
-            context = 0;
+            context = IntPtr.Zero;
         }
 
         /// <summary>
@@ -82,7 +87,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         /// </summary>
         public bool Write(byte[] data, int length)
         {
-            if (context == 0) return false;
+            if (context == IntPtr.Zero) return false;
 
             if (buffer == null || buffer.Length != length)
             {
@@ -101,7 +106,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
         public bool Write(short[] data, int length)
         {
-            if (context == 0) return false;
+            if (context == IntPtr.Zero) return false;
 
             if (buffer == null || buffer.Length != length)
             {
@@ -116,7 +121,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
         public bool Write(float[] data, int length)
         {
-            if (context == 0) return false;
+            if (context == IntPtr.Zero) return false;
 
             if (buffer == null || buffer.Length != length)
             {

@@ -92,6 +92,8 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         /// </summary>
         public bool Build()
         {
+            // A stop asked for while no build ran does not cut this one short.
+            onStop = false;
             init();
             if (Channels.Equals(1)) { buildMono(); return true; }
             if (Channels.Equals(2) || Channels.Equals(4) ||
@@ -123,10 +125,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             {               
                 case 8:
                     {
-                        // Strict less-than leaves an exact final block to the rest branch only
-                        // when rest is nonzero; when SourceCount divides evenly the last full
-                        // block is never read here.
-                        while (sampleCount + step < SourceCount)
+                        // Every full block is read here, the last one too when SourceCount
+                        // divides evenly; the rest branch reads what is left after them.
+                        while (sampleCount + step <= SourceCount)
                         {
                             if (onStop)
                             {
@@ -175,7 +176,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     } break;
                 case 16:
                     {
-                        while (sampleCount + step < SourceCount)
+                        while (sampleCount + step <= SourceCount)
                         {
                             if (onStop)
                             {
@@ -245,7 +246,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     } break;
                 case 32:
                     {
-                        while (sampleCount + step < SourceCount)
+                        while (sampleCount + step <= SourceCount)
                         {
                             if (onStop)
                             {
@@ -324,7 +325,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             {
                 case 8:
                     {
-                        while (sampleCount + step < SourceCount)
+                        while (sampleCount + step <= SourceCount)
                         {
                             if (onStop)
                             {
@@ -383,7 +384,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     } break;
                 case 16:
                     {
-                        while (sampleCount + step < SourceCount)
+                        while (sampleCount + step <= SourceCount)
                         {
                             if (onStop)
                             {
@@ -437,7 +438,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     } break;
                 case 32:
                     {
-                        while (sampleCount + step < SourceCount)
+                        while (sampleCount + step <= SourceCount)
                         {
                             if (onStop)
                             {

@@ -63,8 +63,8 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 var tmpData = 0;
                 for (var c = 0; c < channels; c++)
                 {
-                    // Bytes are unsigned here, so the Abs that follows never changes the value.
-                    tmpData += data[i*channels + c];
+                    // Unsigned bytes are centred on 128, so the offset is taken off first.
+                    tmpData += data[i*channels + c] - 128;
                 }
                 tmpData /= channels;
                 tmpData = Math.Abs(tmpData);
@@ -296,9 +296,11 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         catch (Exception)
                         {
                             // A request that throws before returning also lands here with Comment
-                            // still null, so any network error aborts the whole run.
+                            // still null, so any network error aborts the whole run; the chunk's
+                            // file is deleted first.
                             if (comment.Comment == null)
                             {
+                                File.Delete(fileName);
                                 comments = null;
                                 return null;
                             }
@@ -382,6 +384,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         {
                             if (comment.Comment == null)
                             {
+                                File.Delete(fileName);
                                 comments = null;
                                 return null;
                             }
