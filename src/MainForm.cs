@@ -102,12 +102,6 @@ namespace Minolio.SoundProcessor
             this.OFD = new OpenFileDialog();
             this.OFD.Title = "Open Audio File";
             this.OFD.Filter = "All supported files|*.mp3;*.mp2;*.mp1;*.ogg;*.aif;*.aiff;*.wav;*.flac|MPEG Audio (*.mp3;*.mp2;*.mp1)|*.mp3;*.mp2;*.mp1|OggVorbis (*.ogg)|*.ogg|Audio Interchange File Format (*.aif;*.aiff)|*.aif;*.aiff|Wave (Microsoft) (*.wav)|*.wav|Free Lossless Audio Codec (*.flac)|*.flac";
-            this.OFD.FileOk += delegate(object sender, CancelEventArgs e)
-                {
-                    // The name is recorded as soon as the dialog accepts it. It is later used for
-                    // the window title and for the save check.
-                    this.activeFileName = this.OFD.FileName;
-                };
             
             // Save dialog properties
             this.SFD = new SaveFileDialog();
@@ -357,6 +351,9 @@ namespace Minolio.SoundProcessor
             // appears only if a file was actually chosen.
             if (this.OFD.ShowDialog() == DialogResult.OK && this.PreResetCheck())
             {
+                // The name is recorded once the old file is let go. It is used for the window
+                // title and for the save check.
+                this.activeFileName = this.OFD.FileName;
                 this.waveFormGroup.CreateWaveForm(this.OFD.FileName);
             }
         }
@@ -568,7 +565,7 @@ namespace Minolio.SoundProcessor
                     this.propertiesDialog.AddProperty(Settings.Global.Languages[Settings.Global.LanguageIndex].PD_Start + ":", StartDateTimeStr);
                     this.propertiesDialog.AddProperty(Settings.Global.Languages[Settings.Global.LanguageIndex].PD_Finish + ":", EndDateTimeStr);
 
-                    this.propertiesDialog.AddProperty(Settings.Global.Languages[Settings.Global.LanguageIndex].PD_BitRate + ":", (audioEnvironment.Offtime.AudioSource.Info.SampleRate * audioEnvironment.Offtime.AudioSource.Info.Channels * 2 * 16 / 1024) + " " + Settings.Global.Languages[Settings.Global.LanguageIndex].PD_Kbps);
+                    this.propertiesDialog.AddProperty(Settings.Global.Languages[Settings.Global.LanguageIndex].PD_BitRate + ":", (audioEnvironment.Offtime.AudioSource.Info.SampleRate * audioEnvironment.Offtime.AudioSource.Info.Channels * audioEnvironment.Offtime.AudioSource.Info.BitDepth / 1024) + " " + Settings.Global.Languages[Settings.Global.LanguageIndex].PD_Kbps);
                     this.propertiesDialog.AddProperty(Settings.Global.Languages[Settings.Global.LanguageIndex].PD_SampleRate + ":", audioEnvironment.Offtime.AudioSource.Info.SampleRate + " " + Settings.Global.Languages[Settings.Global.LanguageIndex].PT_Hz);
                     this.propertiesDialog.AddProperty(Settings.Global.Languages[Settings.Global.LanguageIndex].PD_SampleSize + ":", audioEnvironment.Offtime.AudioSource.Info.BitDepth.ToString() + " " + Settings.Global.Languages[Settings.Global.LanguageIndex].PD_bit);
                     string channels = Settings.Global.Languages[Settings.Global.LanguageIndex].PD_Unknown;

@@ -247,12 +247,18 @@ namespace Minolio.SoundProcessor.Settings
 
         public static Language Open(string path)
         {
-            // The stream is closed only on success; a deserialization error leaves the file open.
+            // The stream is closed also when deserialization fails.
             var fs = new FileStream(path, FileMode.Open);
-            var serializer = new XmlSerializer(typeof (Language));
-            var lang = (Language) serializer.Deserialize(XmlReader.Create(fs));
-            fs.Close();
-            return lang;
+            try
+            {
+                var serializer = new XmlSerializer(typeof (Language));
+                var lang = (Language) serializer.Deserialize(XmlReader.Create(fs));
+                return lang;
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
 
         /// <summary>
