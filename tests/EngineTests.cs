@@ -32,6 +32,22 @@ namespace Minolio.SoundProcessor.Tests {
 		}
 
 		[Fact]
+		public void AStepLongerThanTheReadBufferKeepsThePeaksOfAllItsChunks() {
+			// At 1000 Hz the peaks' steps are two seconds long, read as two one-second chunks.
+			int steps = System.Windows.Forms.SystemInformation.PrimaryMonitorSize.Width * 2;
+			var path = Engine.MakeWav("long steps.wav", 1000, 16, 1, Engine.Signal(steps * 2000, 1, (i, c) => i % 2000 < 1000 ? 0.5f : 0f));
+			using (var engine = new Engine(path)) {
+				engine.Peaks.PerformBuildingPeaks();
+				Engine.WaitUntil(() => engine.Peaks.Idle);
+
+				// Each step's maximum is in its first chunk; its second chunk is silent.
+				var maxima = engine.Peaks.Peaks[0].Where((v, i) => i % 2 == 1).ToArray();
+				Assert.Equal(steps, maxima.Length);
+				Assert.All(maxima, m => Assert.InRange(m, 0.49f, 0.51f));
+			}
+		}
+
+		[Fact]
 		public void AFileWithNoDateHasNoStartAndAnAiffAndAnExtensibleWavDecode() {
 			var aiff = Path.Combine(Engine.Folder, "plain.aiff");
 			using (var writer = new NAudio.Wave.AiffFileWriter(aiff, new NAudio.Wave.WaveFormat(8000, 24, 1)))

@@ -72,9 +72,14 @@ namespace Minolio.SoundProcessor.Tests {
 		[Fact]
 		public void ADroppedFileLoadsAndTheStatusBarShowsItsProgress() {
 			using (var app = new App("--hideInit")) {
+				// The built peaks reach the waveform on the window's thread.
+				var window = app.On(() => Thread.CurrentThread);
+				var elsewhere = false;
+				app.Do(() => app.Get<WaveCanvas>("waveCanvas").Invalidated += (sender, e) => elsewhere |= Thread.CurrentThread != window);
 				app.Drop(Recording);
 				app.WaitIdle();
 				Assert.StartsWith("\"" + Recording + "\" [00:00:00 - 00:00:12]", app.On(() => app.View.Text));
+				Assert.False(elsewhere);
 
 				// A rebuild of the peaks is held at its start until the status bar has shown its progress.
 				var shown = new ManualResetEvent(false);
@@ -366,6 +371,29 @@ namespace Minolio.SoundProcessor.Tests {
 			using (var engine = new Engine(path)) {
 				Assert.Equal(8000 * 12 * 2, engine.Info.Length);
 				Assert.Equal(16, engine.Info.BitDepth);
+			}
+		}
+
+		[Fact]
+		public void ASaveThatCannotStartWarnsAndTheNextSaveWorks() {
+			using (var app = new App(Recording, "--hideInit")) {
+				app.WaitIdle();
+				var cases = new[] {
+					new[] { Path.Combine(Engine.Folder, "no such folder", "saved.flac"), "The file \"{0}\" cannot be written." },
+					new[] { Path.Combine(Engine.Folder, "saved.mp3"), "The file format is not supported." },
+				};
+				foreach (var c in cases) {
+					app.Do(() => app.View.BeginInvoke(new Action(() => app.Model.SaveFile(c[0]))));
+					var warning = app.WaitForDialog();
+					Assert.Equal(string.Format(c[1], c[0]), app.TextOf(warning));
+					app.Click(warning, "OK");
+				}
+
+				var saved = Path.Combine(Engine.Folder, "saved after a warning.wav");
+				File.Delete(saved);
+				app.Model.SaveFile(saved);
+				Engine.WaitUntil(() => app.Part<AudioWriter>("audioWriter").Idle && app.On(() => app.Menu.SaveFileItem.Enabled));
+				Assert.True(new FileInfo(saved).Length > 8000 * 12 * 4);
 			}
 		}
 

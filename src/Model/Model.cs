@@ -178,6 +178,9 @@ namespace Minolio.SoundProcessor.Model
 				}
 				catch (FormatException ex)
 				{
+					// The streams opened before the failure are let go.
+					audioFileStream?.Dispose();
+					audioOutputStream?.Dispose();
 					log.Warn(ex);
 					invoke(() => listener.OnWarning(Resources.Strings[Culture].M_FileFormatException));
 					return;
@@ -213,7 +216,9 @@ namespace Minolio.SoundProcessor.Model
 
 				peaksBuilder.End		+= (sender, e) =>
 				{
-					listener.OnUpdatePeaks(peaksBuilder.Peaks);
+					// The peaks of this build go to the window's thread; a next build makes a new list.
+					var peaks = peaksBuilder.Peaks;
+					beginInvoke(() => listener.OnUpdatePeaks(peaks));
 					beginInvoke(listener.OnBuildingPeaksEnd);
 				};
 
@@ -399,6 +404,11 @@ namespace Minolio.SoundProcessor.Model
 					log.Warn(ex);
 					invoke(() => listener.OnWarning(string.Format(Resources.Strings[Culture].M_IOException, path)));
 				}
+				catch (FileFormatIsNotSupportedException ex)
+				{
+					log.Warn(ex);
+					invoke(() => listener.OnWarning(Resources.Strings[Culture].M_FileFormatException));
+				}
 			});
 		}
 
@@ -490,8 +500,8 @@ namespace Minolio.SoundProcessor.Model
 					{
 						var data = webClient.DownloadData("http://www.vendor.example/adv.gif");
 						var ms = new MemoryStream(data);
+						// The image reads its stream for as long as it lives, so the stream stays open.
 						invoke(() => listener.OnGetBanner(Image.FromStream(ms)));
-						ms.Close();
 					}
 					catch (Exception ex)
 					{
@@ -503,7 +513,7 @@ namespace Minolio.SoundProcessor.Model
 				{
 					try
 					{
-						string xd = Encoding.UTF8.GetString(webClient.DownloadData("http://vendor.example/products/recorders/sp.xml"));
+						string xd = Encoding.UTF8.GetString(webClient.DownloadData("https://vendor.example/products/recorders/sp.xml"));
 						XmlDocument doc = new XmlDocument();
 						doc.XmlResolver = null;
 						doc.LoadXml(xd);
@@ -614,7 +624,7 @@ namespace Minolio.SoundProcessor.Model
 				}
 				peaksReadyFlag = peaksBuilder.Idle;
 
-				if (!pauseDetector.Idle)		listener.OnUpdateStatusMessage(string.Format("{0} ...",						Resources.Strings[Culture].V_FileAnalysis,	pauseDetector.Progress.ToString()));
+				if (!pauseDetector.Idle)		listener.OnUpdateStatusMessage(string.Format("{0} {1}%",					Resources.Strings[Culture].V_FileAnalysis,	pauseDetector.Progress.ToString()));
 				else if (!peaksBuilder.Idle)	listener.OnUpdateStatusMessage(string.Format("{0} {1}%",					Resources.Strings[Culture].V_BuildingPeaks,	peaksBuilder.Progress.ToString()));
 				else if (!audioWriter.Idle)		listener.OnUpdateStatusMessage(string.Format("{0} {1}%",					Resources.Strings[Culture].V_SavingFile,	audioWriter.Progress.ToString()));
 				else							listener.OnUpdateStatusMessage("");

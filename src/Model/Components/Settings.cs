@@ -136,11 +136,17 @@ namespace Minolio.SoundProcessor.Model.Components
 
 			FileStream fileStream = new FileStream(settingsPath, FileMode.Open, FileAccess.Read);
 
-			XmlSerializer serializer = new XmlSerializer(typeof(Settings));
+			// The file is closed also when it can't be read.
+			try
+			{
+				XmlSerializer serializer = new XmlSerializer(typeof(Settings));
 
-			settings = (Settings)serializer.Deserialize(fileStream);
-
-			fileStream.Close();
+				settings = (Settings)serializer.Deserialize(fileStream);
+			}
+			finally
+			{
+				fileStream.Close();
+			}
 
 			return settings;
 		}
@@ -163,9 +169,15 @@ namespace Minolio.SoundProcessor.Model.Components
 			// root element.
 			ns.Add("", "");
 
-			serializer.Serialize(txtWriter, this, ns);
-
-			txtWriter.Close();
+			// The file is closed also when writing fails.
+			try
+			{
+				serializer.Serialize(txtWriter, this, ns);
+			}
+			finally
+			{
+				txtWriter.Close();
+			}
 		}
 	}
 }

@@ -93,11 +93,16 @@ namespace Minolio.SoundProcessor.Model.Primitives
 		{
 			FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
 			
-			XmlSerializer xs = new XmlSerializer(typeof(Strings));
-			Strings ss = (Strings) xs.Deserialize(fs);
-
-			fs.Close();
-			return ss;
+			// The file is closed also when it can't be read.
+			try
+			{
+				XmlSerializer xs = new XmlSerializer(typeof(Strings));
+				return (Strings) xs.Deserialize(fs);
+			}
+			finally
+			{
+				fs.Close();
+			}
 		}
 	}
 

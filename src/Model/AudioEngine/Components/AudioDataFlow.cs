@@ -56,7 +56,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             // Handlers edit the managed copy in place. The result is copied back so the changes
             // reach the output.
             Marshal.Copy(buffer, samples, 0, samplesCount);
-            GetData(samples, samplesCount, streamPosition);
+            OnGetData(samples, samplesCount, streamPosition);
             Marshal.Copy(samples, 0, buffer, samplesCount);
         }
 

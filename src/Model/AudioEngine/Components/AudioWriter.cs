@@ -68,21 +68,8 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             // Only one save runs at a time. A call made while a save is running is ignored.
             if (saving != null) return;
 
-            saving = new Thread(save);
-            saving.Name = "AudioSaving";
-            // Clear any old abort request so it cannot stop the new save.
-            this.onAbort = false;
-            saving.Start(path);
-        }
-
-        void save(object path)
-        {
-            // Begin, End and the exceptions below all occur on the saving thread, not the UI
-            // thread.
-            if (Begin != null) Begin(this, EventArgs.Empty);
-
-            this.progress = 0;
-            long startPosition = info.ActiveRegionIndex;
+            // The checks below and the writer's creation run on the caller's thread, so their
+            // exceptions reach the caller.
             long activeRegionLength = info.ActiveRegionLength;
 
             // проверить необходимое колво памяти и доступное на диске
@@ -107,67 +94,93 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                 default: throw new FileFormatIsNotSupportedException(String.Format("Can't save \"{0}\" file. Extension \"{1}\" is unknown.", (string)path, format));
             }
 
+            saving = new Thread(save);
+            saving.Name = "AudioSaving";
+            // Clear any old abort request so it cannot stop the new save.
+            this.onAbort = false;
+            saving.Start(writer);
+        }
+
+        void save(object audioStreamWriter)
+        {
+            // Begin, End and the exceptions below all occur on the saving thread, not the UI
+            // thread.
+            if (Begin != null) Begin(this, EventArgs.Empty);
+
+            this.progress = 0;
+            long startPosition = info.ActiveRegionIndex;
+            long activeRegionLength = info.ActiveRegionLength;
+            var writer = (AudioStreamWriter)audioStreamWriter;
+
             audioStream.Position = startPosition;
             int totallyWritten = 0;
             // Each buffer holds one second of interleaved samples.
             float[] data = new float[info.SampleRate * info.Channels];
             float[] outputData = new float[info.SampleRate * info.OutputChannels];
 
-            while (totallyWritten < activeRegionLength)
+            // The writer is closed and a new save can start also when reading or writing throws.
+            try
             {
-                // An abort closes the writer and returns without raising End.
-                if (onAbort)
+                while (totallyWritten < activeRegionLength)
                 {
-                    this.onAbort = false;
-                    writer.Dispose();
-                    return;
-                }
-
-                int readed = ((AudioFileStream)audioStream).GetData(data, data.Length);
-                Utils.CropAudioData(data, readed);
-
-                // Zero means the stream ended before the end of the selection.
-                if (readed == 0) break;
-
-                // Shorten the last block so nothing past the selection is written.
-                if (totallyWritten + readed >= activeRegionLength) readed = (int)(activeRegionLength - totallyWritten);
-                if (readed <= 0) break;
-            
-            
-                // Keep only the first channel of each frame, plus the second if the output is
-                // stereo. Example: 88200 values from 2 channels become 44100 mono values.
-                if (info.Channels != info.OutputChannels)
-                {
-                    for (int i = 0, k = 0; i < readed; i += info.Channels, k += info.OutputChannels)
+                    // An abort closes the writer and returns without raising End.
+                    if (onAbort)
                     {
-                        outputData[k] = data[i];
-                        if (info.OutputChannels == 2) outputData[k + 1] = data[i + 1];
+                        this.onAbort = false;
+                        writer.Dispose();
+                        return;
                     }
-                    writer.Write(outputData, readed / info.Channels * info.OutputChannels);
+
+                    int readed = ((AudioFileStream)audioStream).GetData(data, data.Length);
+                    Utils.CropAudioData(data, readed);
+
+                    // Zero means the stream ended before the end of the selection.
+                    if (readed == 0) break;
+
+                    // Shorten the last block so nothing past the selection is written.
+                    if (totallyWritten + readed >= activeRegionLength) readed = (int)(activeRegionLength - totallyWritten);
+                    if (readed <= 0) break;
+            
+            
+                    // Keep only the first channel of each frame, plus the second if the output is
+                    // stereo. Example: 88200 values from 2 channels become 44100 mono values.
+                    if (info.Channels != info.OutputChannels)
+                    {
+                        for (int i = 0, k = 0; i < readed; i += info.Channels, k += info.OutputChannels)
+                        {
+                            outputData[k] = data[i];
+                            if (info.OutputChannels == 2) outputData[k + 1] = data[i + 1];
+                        }
+                        writer.Write(outputData, readed / info.Channels * info.OutputChannels);
+                    }
+                    else 
+                        writer.Write(data, readed);
+
+                    totallyWritten += readed;
+
+                    // Progress is measured from the selection start and runs 0 to 100.
+                    progress = (int)Math.Round((float)(audioStream.Position - info.ActiveRegionIndex) / info.ActiveRegionLength * 100);
                 }
-                else 
-                    writer.Write(data, readed);
-
-                totallyWritten += readed;
-
-                // Progress is measured from the selection start and runs 0 to 100.
-                progress = (int)Math.Round((float)(audioStream.Position - info.ActiveRegionIndex) / info.ActiveRegionLength * 100);
             }
-
-            writer.Dispose();
-            saving = null;
+            finally
+            {
+                writer.Dispose();
+                saving = null;
+            }
             if (End != null) End(this, EventArgs.Empty);
         }
 
 
         public void AbortSaving()
         {
-            // Does nothing if no save is running or an abort is already pending.
-            if (saving == null || this.onAbort) return;
+            // Does nothing if no save is running or an abort is already pending. The thread is
+            // taken once, since a save that ends meanwhile clears the field.
+            var thread = saving;
+            if (thread == null || this.onAbort) return;
 
             this.onAbort = true;
             // Blocks the caller until the saving thread sees the flag at its next block.
-            saving.Join();
+            thread.Join();
             saving = null;
         }
 

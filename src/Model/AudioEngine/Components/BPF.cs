@@ -129,9 +129,9 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
 
                 float cutOffFreq = parameters[rightIndex].fCenter;
                 lpfparameters.fCutOffFreq = cutOffFreq;
-                // The low-pass runs on all channels unless the right edge's centre equals Nyquist
-                // minus one.
-                if (cutOffFreq != info.SampleRate / 2 - 1)
+                // The low-pass runs on all channels unless the right edge is the last band, the
+                // full range.
+                if (rightIndex != parameters.Count - 1)
                     lpfparameters.lChannel = BASSFXChan.BASS_BFX_CHANALL;
                 else
                     lpfparameters.lChannel = BASSFXChan.BASS_BFX_CHANNONE;

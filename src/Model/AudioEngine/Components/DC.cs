@@ -230,12 +230,13 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                         data[i * channels + c] = data[(i - 1) * channels + c];
                     data[0 * channels + c] = prevBlock32[c];
 
-                    // Blends each sample toward its successor by the fractional delay.
+                    // Blends each sample toward its successor by one less the fractional delay, so
+                    // with the one-sample delay the channel is delayed by blockShift + _shift.
                     for (int i = 0; i < length - 1; i++)
                     {
-                        data[i * channels + c] += (short)Math.Round(_shift * (data[(i + 1) * channels + c] - data[i * channels + c]));
+                        data[i * channels + c] += (float)((1 - _shift) * (data[(i + 1) * channels + c] - data[i * channels + c]));
                     }
-                    data[(length - 1) * channels + c] += (short)Math.Round(_shift * (lastBlock32[c] - data[(length - 1) * channels + c]));
+                    data[(length - 1) * channels + c] += (float)((1 - _shift) * (lastBlock32[c] - data[(length - 1) * channels + c]));
                 }
             }
             else
@@ -270,8 +271,8 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                     // predecessor, and frame 0 blends toward the previous block's last sample.
                     lastBlock32[c] = data[(length - 1) * channels + c];
                     for (int i = length - 1; i > 0; i--)
-                        data[i * channels + c] += (short)Math.Round(_shift * (data[(i - 1) * channels + c] - data[i * channels + c]));
-                    data[0 * channels + c] += (short)Math.Round(_shift * (prevBlock32[c] - data[0 * channels + c]));
+                        data[i * channels + c] += (float)(_shift * (data[(i - 1) * channels + c] - data[i * channels + c]));
+                    data[0 * channels + c] += (float)(_shift * (prevBlock32[c] - data[0 * channels + c]));
                 }
             }
         }

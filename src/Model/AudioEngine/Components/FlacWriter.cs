@@ -52,7 +52,12 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 			FLAC__stream_encoder_set_bits_per_sample(context, bitDepth);
 			FLAC__stream_encoder_set_sample_rate(context, sampleRate);
 			FLAC__stream_encoder_set_compression_level(context, 5);
-			FLAC__stream_encoder_init_file(context, path, IntPtr.Zero, IntPtr.Zero);
+			// A file that can't be created fails like a WAV file that can't be: with an IOException.
+			if (FLAC__stream_encoder_init_file(context, path, IntPtr.Zero, IntPtr.Zero) != 0) {
+				FLAC__stream_encoder_delete(context);
+				context = IntPtr.Zero;
+				throw new System.IO.IOException(String.Format("Can't create \"{0}\".", path));
+			}
 		}
 
 		void write(byte[] data, int length) {

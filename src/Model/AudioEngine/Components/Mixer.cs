@@ -18,7 +18,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             // Disabled or mono input leaves the data unchanged.
             if (!Enable || info.Channels <= 1) return;
 
-            for (int i = 0; i < data.Length; i += info.Channels)
+            for (int i = 0; i + info.Channels <= dataLength; i += info.Channels)
             {
                 float sum = 0;
                 for(int j = 0; j < info.Channels; j++)

@@ -114,6 +114,14 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                 // The last step is cut short at the end of the selection.
                 if (totallyReaded + step >= activeRegionLength) needToRead = (int)(activeRegionLength - totallyReaded);
 
+                for (int i = 0; i < Peaks.Count; i++)
+                {
+                    // The minimum goes at the even index and the maximum at the odd one. They
+                    // start at 1 and -1, which assumes samples lie in [-1, 1], once per step.
+                    Peaks[i][dataIndex] = 1;
+                    Peaks[i][dataIndex + 1] = -1;
+                }
+
                 while (needToRead > 0)
                 {
                     int count = data.Length;
@@ -125,11 +133,6 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
 
                     for (int i = 0; i < Peaks.Count; i++)
                     {
-                        // The minimum goes at the even index and the maximum at the odd one. They
-                        // start at 1 and -1, which assumes samples lie in [-1, 1].
-                        Peaks[i][dataIndex] = 1;
-                        Peaks[i][dataIndex + 1] = -1;
-
                         // Starting at i and stepping by Channels visits only channel i of each
                         // frame.
                         for (int j = i; j < readed; j += info.Channels)
