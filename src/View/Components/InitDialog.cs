@@ -132,7 +132,10 @@ namespace Minolio.SoundProcessor.View.Components
 				Int32 h=250;
 				
 				// Alpha 1.0 maps to 200 of 255, so the panel never becomes fully opaque.
-				e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb((Int32)(backColorAlpha * 200.0f), 0, 113, 188)), 0, 0, w, h);
+				using(SolidBrush brush=new SolidBrush(Color.FromArgb((Int32)(backColorAlpha * 200.0f), 0, 113, 188)))
+				{
+					e.Graphics.FillRectangle(brush, 0, 0, w, h);
+				}
 				
 				e.Graphics.DrawString(CompanyName, middleFont, Brushes.White, 16.0f, 19.0f);
 				e.Graphics.DrawString(ProductName, bigFont, Brushes.White, 16.0f, 81.0f);

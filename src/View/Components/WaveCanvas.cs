@@ -94,9 +94,9 @@ namespace Minolio.SoundProcessor.View.Components
 			{
 				for(Int32 framesNumber=0; framesNumber < peaks[channelNumber].Length; framesNumber+=2)
 				{
-					// Each array holds min/max pairs, so the last pair lands at time 1; an array
-					// of exactly two values divides by zero.
-					Single time=(Single)framesNumber / (Single)(peaks[channelNumber].Length - 2);
+					// Each array holds min/max pairs, so the last pair lands at time 1; a single
+					// pair stays at time 0.
+					Single time=(Single)framesNumber / (Single)Math.Max(peaks[channelNumber].Length - 2, 1);
 					
 					if(time >= start && time <= stop)
 					{

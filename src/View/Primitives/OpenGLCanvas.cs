@@ -276,14 +276,8 @@ namespace Minolio.SoundProcessor.View.Primitives
                     }
                     if (hDC != IntPtr.Zero)
                     {
-                        if (TopLevelControl != null)
-                        {
-                            ReleaseDC(TopLevelControl.Handle, hDC);
-                        }
-                        else
-                        {
-                            ReleaseDC(Handle, hDC);
-                        }
+                        // The DC was taken for this control's own window.
+                        ReleaseDC(Handle, hDC);
                     }
                     disposed = true;
                     hDC = hRC = IntPtr.Zero;
