@@ -56,7 +56,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
             double range = Math.Abs(_maxValue - _minValue);
             // A zero or near-zero range would make the logarithms below infinite, so a step of 1
             // is returned instead.
-            if (Math.Abs(_maxValue - _minValue) < 4.94e-321)
+            if (range < 4.94e-321)
                 return 1;
 
 			double expectedInterval = _markDistance / realDistance * range;

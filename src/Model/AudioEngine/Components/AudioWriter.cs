@@ -123,11 +123,10 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             {
                 while (totallyWritten < activeRegionLength)
                 {
-                    // An abort closes the writer and returns without raising End.
+                    // An abort returns without raising End; the writer is closed below.
                     if (onAbort)
                     {
                         this.onAbort = false;
-                        writer.Dispose();
                         return;
                     }
 
