@@ -62,14 +62,15 @@ namespace Minolio.SoundProcessor.GUI.Components
         }
 
         /// <summary>
-        /// True while the background job runs. Selection, focus handling and new jobs all check it,
-        /// so only one job runs at a time.
+        /// True while the background job runs or its completion step in updater_Tick has not run
+        /// yet. Selection, focus handling and new jobs all check it, so only one job runs at a time
+        /// and each job's completion step runs before the next job sets its flag.
         /// </summary>
         public bool Blocked
         {
             get
             {
-                return thread.IsBusy;
+                return thread.IsBusy || drawingFlag || savingFlag || recognitionFlag;
             }
         }
 
@@ -660,7 +661,6 @@ namespace Minolio.SoundProcessor.GUI.Components
                 statusLabel.Text = "(" + Global.Languages[Global.LanguageIndex].WF_BuidingPeaks + ")";
                 icon.Image = Properties.Resources.Lock16x16;
                 savingFlag = false;
-                recognitionFlag = false;
                 drawingFlag = true;
                 waveCanvas.Mode = WaveCanvas.WaveCanvasMode.Drawing;
                 thread.RunWorkerAsync();
@@ -682,7 +682,6 @@ namespace Minolio.SoundProcessor.GUI.Components
                 statusLabel.Text = "(" + Global.Languages[Global.LanguageIndex].WF_Saving + ")";
                 icon.Image = Properties.Resources.Lock16x16;
                 drawingFlag = false;
-                recognitionFlag = false;
                 savingFlag = true;
                 waveCanvas.Mode = WaveCanvas.WaveCanvasMode.Saving;
                 thread.RunWorkerAsync(path);
