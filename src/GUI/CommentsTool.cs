@@ -33,9 +33,9 @@ namespace Minolio.SoundProcessor.GUI
             activeAudioPacks = new List<AudioEnvironment>();
             passiveAudioPacks = new List<AudioEnvironment>();
 
-            editButton.Click += new EventHandler(bEdit_Click);
-            deleteButton.Click += new EventHandler(bDelete_Click);
-            listView.KeyDown += new KeyEventHandler(listView1_KeyDown);
+            editButton.Click += new EventHandler(editButton_Click);
+            deleteButton.Click += new EventHandler(deleteButton_Click);
+            listView.KeyDown += new KeyEventHandler(listView_KeyDown);
 
             listView.ItemSelectionChanged += new ListViewItemSelectionChangedEventHandler(delegate(Object sender, ListViewItemSelectionChangedEventArgs e)
             {
@@ -199,7 +199,7 @@ namespace Minolio.SoundProcessor.GUI
             }
         }
 
-        private void bEdit_Click(Object sender, EventArgs e)
+        private void editButton_Click(Object sender, EventArgs e)
         {
             if (listView.SelectedItems == null) return;
             if (listView.SelectedItems.Count == 0) return;
@@ -212,7 +212,7 @@ namespace Minolio.SoundProcessor.GUI
                 }
         }
 
-        private void bDelete_Click(Object sender, EventArgs e)
+        private void deleteButton_Click(Object sender, EventArgs e)
         {
             if (listView.SelectedItems == null) return;
             if (listView.SelectedItems.Count == 0) return;
@@ -257,7 +257,7 @@ namespace Minolio.SoundProcessor.GUI
 
                     // A mark that begins before the window is clipped to start at 0.
                     if (mark.sourceIndex < sourceIndex)
-                        cm.SourceIndex = sourceIndex - sourceIndex;
+                        cm.SourceIndex = 0;
                     else
                         cm.SourceIndex = mark.sourceIndex - sourceIndex;
 
@@ -309,7 +309,7 @@ namespace Minolio.SoundProcessor.GUI
             }
         }
 
-        private void listView1_KeyDown(Object sender, KeyEventArgs e)
+        private void listView_KeyDown(Object sender, KeyEventArgs e)
         {
             switch (e.KeyCode)
             {

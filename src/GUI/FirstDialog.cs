@@ -13,9 +13,9 @@ namespace Minolio.SoundProcessor.GUI
 		private System.Net.WebClient webClient;
 		
 		private string advert_default = System.Environment.CurrentDirectory + "\\tse_adv.gif";
-		private static string tsDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Minolio";
-		private string advert = tsDir + "\\tse_adv.gif";
-		private string advert_temp = tsDir + "\\tse_adv_t.gif";
+		private static string localDataDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Minolio";
+		private string advert = localDataDir + "\\tse_adv.gif";
+		private string advert_temp = localDataDir + "\\tse_adv_t.gif";
 		
 		public FirstDialog()
 		{
@@ -105,8 +105,8 @@ namespace Minolio.SoundProcessor.GUI
 
 			copyright.Text = Settings.Global.Languages[Settings.Global.LanguageIndex].FD_RightsLabel;
 			//backgroundWorker
-			bool nvFlag = false;//new version flag
-			string url = "";//new version download url
+			bool newVersion = false;
+			string newVersionUrl = "";
 			backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(delegate(object sender, System.ComponentModel.DoWorkEventArgs e)
 			{
 				#region backgroundWorker.DoWork
@@ -141,8 +141,8 @@ namespace Minolio.SoundProcessor.GUI
 						if (System.Uri.TryCreate(link, System.UriKind.Absolute, out uri) &&
 							(uri.Scheme == System.Uri.UriSchemeHttp || uri.Scheme == System.Uri.UriSchemeHttps))
 						{
-							url = link;
-							nvFlag = true;
+							newVersionUrl = link;
+							newVersion = true;
 						}
 					}
 				}
@@ -162,13 +162,13 @@ namespace Minolio.SoundProcessor.GUI
 			});
 			backgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(delegate(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 			{
-				if (nvFlag)
+				if (newVersion)
 				{
 					Settings.Global.MainWindow.bUpdate.Click += delegate(object o, System.EventArgs e1)
 					{
 						try
 						{
-                            System.Diagnostics.Process.Start(url);
+                            System.Diagnostics.Process.Start(newVersionUrl);
 						}
 						catch
 						{
@@ -196,8 +196,8 @@ namespace Minolio.SoundProcessor.GUI
 					t.Start();
 				}
 			});
-			if (!System.IO.Directory.Exists(tsDir))
-				System.IO.Directory.CreateDirectory(tsDir);
+			if (!System.IO.Directory.Exists(localDataDir))
+				System.IO.Directory.CreateDirectory(localDataDir);
 			try
 			{
 				if (new System.IO.FileInfo(advert).Length == 0)
@@ -205,13 +205,13 @@ namespace Minolio.SoundProcessor.GUI
 				// The image reads its stream for as long as it lives, so the stream stays open; it
 				// holds a copy of the file, which stays free for the next download.
 				System.IO.MemoryStream fs = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(advert));
-				banner.BackgroundImage = (System.Drawing.Image)System.Drawing.Image.FromStream(fs);
+				banner.BackgroundImage = System.Drawing.Image.FromStream(fs);
 			}
 			catch (System.Exception)
 			{ 
 				try
 				{
-					banner.BackgroundImage = (System.Drawing.Image)System.Drawing.Image.FromFile(advert_default);
+					banner.BackgroundImage = System.Drawing.Image.FromFile(advert_default);
 				}
 				catch (System.Exception)
 				{

@@ -181,11 +181,11 @@ namespace Minolio.SoundProcessor.GUI.Components
             selColor2 = Color.FromArgb(255, 128, 128);
         }
 
-        Pen p = new Pen(Color.Black);
+        Pen thumbPen = new Pen(Color.Black);
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing) p.Dispose();
+            if (disposing) thumbPen.Dispose();
             base.Dispose(disposing);
         }
 
@@ -303,25 +303,25 @@ namespace Minolio.SoundProcessor.GUI.Components
                     }
                 }
 
-                using (LinearGradientBrush br1 = new LinearGradientBrush(barHalfRect, barColor1, barColor2, mode))
+                using (LinearGradientBrush barBrush = new LinearGradientBrush(barHalfRect, barColor1, barColor2, mode))
                 {
-                    br1.WrapMode = WrapMode.TileFlipXY;
-                    e.Graphics.FillRectangle(br1, barRect);
+                    barBrush.WrapMode = WrapMode.TileFlipXY;
+                    e.Graphics.FillRectangle(barBrush, barRect);
 
-                    using (LinearGradientBrush br2 = new LinearGradientBrush(barHalfRect, selColor1, selColor2, mode))
+                    using (LinearGradientBrush selBrush = new LinearGradientBrush(barHalfRect, selColor1, selColor2, mode))
                     {
-                        br2.WrapMode = WrapMode.TileFlipXY;
-                        e.Graphics.FillRectangle(br2, selRect);
+                        selBrush.WrapMode = WrapMode.TileFlipXY;
+                        e.Graphics.FillRectangle(selBrush, selRect);
                     }
 
                     e.Graphics.DrawRectangle(Pens.White, barRect);
                 }
 
-                p.Color = thumbColor;
+                thumbPen.Color = thumbColor;
                 // The thumb line is drawn across the full control, not only the bar, in the state
                 // colour picked by OnPaint.
-                if (orientation == Orientation.Horizontal) e.Graphics.DrawLine(p, x, 1, x, ClientRectangle.Height - 2);
-                else e.Graphics.DrawLine(p, 1, x, ClientRectangle.Width - 2, x);
+                if (orientation == Orientation.Horizontal) e.Graphics.DrawLine(thumbPen, x, 1, x, ClientRectangle.Height - 2);
+                else e.Graphics.DrawLine(thumbPen, 1, x, ClientRectangle.Width - 2, x);
             }
             catch (System.Exception)
             { }

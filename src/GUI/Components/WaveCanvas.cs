@@ -124,8 +124,8 @@ namespace Minolio.SoundProcessor.GUI.Components
             {
                 // The last pixel maps to exactly 1. With Width 101, X 50 gives 0.5 and X 100 gives
                 // 1.0.
-                start = (float)e.X / (float)(Width - 1);
-                stop = (float)e.X / (float)(Width - 1);
+                start = (float)e.X / (Width - 1);
+                stop = (float)e.X / (Width - 1);
                 
                 inSelection = true;
             }
@@ -138,7 +138,7 @@ namespace Minolio.SoundProcessor.GUI.Components
             if (e.Button == MouseButtons.Left && inSelection)
             {
                 // The drag may leave the control, so stop is clamped to the 0..1 range.
-                stop = (float)e.X / (float)(Width - 1);
+                stop = (float)e.X / (Width - 1);
 
                 if (stop > 1) stop = 1.0f;
                 if (stop < 0) stop = 0.0f;

@@ -103,9 +103,9 @@ namespace Minolio.SoundProcessor.GUI.Components
             this.sourceCount = sourceCount;
             // Interleaved samples become seconds by dividing by channels and then by the rate. For
             // example, index 882000 with 2 channels at 44100 Hz gives 10 s.
-            startSecond = ((double)sourceIndex / (double)audioEnvironment.Offtime.AudioSource.Info.Channels
+            startSecond = ((double)sourceIndex / audioEnvironment.Offtime.AudioSource.Info.Channels
                 / audioEnvironment.Offtime.AudioSource.Info.SampleRate);
-            seconds = ((double)sourceCount / (double)audioEnvironment.Offtime.AudioSource.Info.Channels
+            seconds = ((double)sourceCount / audioEnvironment.Offtime.AudioSource.Info.Channels
                 / audioEnvironment.Offtime.AudioSource.Info.SampleRate);
 
             updater = new Timer();
@@ -157,9 +157,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                         // The boolean tells the recognizer whether the current UI language is
                         // Russian.
                         audioEnvironment.Offtime.SpeechRecognizer.Start(this.sourceIndex, this.sourceCount,
-                            (Global.Languages[Global.LanguageIndex].Name == "Русский"
-                                ? true
-                                : false));
+                            Global.Languages[Global.LanguageIndex].Name == "Русский");
                     }
                 }
             );
@@ -206,9 +204,9 @@ namespace Minolio.SoundProcessor.GUI.Components
             );
             waveCanvas.Init(peaks);
             MinimumSize = new Size(0, 100);
-            int lsStart = 0, lsStop = 0;
+            int selectionStart = 0, selectionStop = 0;
             // Selections are only accepted here and are carried to the menu handlers through
-            // lsStart and lsStop, since the menu is answered later.
+            // selectionStart and selectionStop, since the menu is answered later.
             waveCanvas.SelectionChanged += new WaveCanvas.SelectionEventHandler(
                 (int startIndex, int stopIndex) =>
                 {
@@ -221,8 +219,8 @@ namespace Minolio.SoundProcessor.GUI.Components
                         waveCanvas.ResetSelection();
                         return;
                     }
-                    lsStart = startIndex;
-                    lsStop = stopIndex;
+                    selectionStart = startIndex;
+                    selectionStop = stopIndex;
                     selectionMenu.Show(Control.MousePosition.X, Control.MousePosition.Y);
                 }
             );
@@ -247,11 +245,11 @@ namespace Minolio.SoundProcessor.GUI.Components
                     {
                         // The new form receives a clone of the environment, so it does not share
                         // player state with this one.
-                        OnCopyData(audioEnvironment.Clone(), lsStart, lsStop - lsStart);
+                        OnCopyData(audioEnvironment.Clone(), selectionStart, selectionStop - selectionStart);
                     }
                     if (i == 1)
                     {
-                        Global.MainWindow.commentsTool1.AddComment(this.audioEnvironment, "", lsStart, lsStop - lsStart, true);
+                        Global.MainWindow.commentsTool1.AddComment(this.audioEnvironment, "", selectionStart, selectionStop - selectionStart, true);
                     }
                     if (i == 2)
                     {
@@ -319,8 +317,8 @@ namespace Minolio.SoundProcessor.GUI.Components
         /// </summary>
         public void InitExtraSelection(int sourceIndex, int sourceCount)
         {
-            var startPos = (float)(sourceIndex - this.sourceIndex) / (float)this.sourceCount;
-            var stopPos = (float)(sourceIndex + sourceCount - this.sourceIndex) / (float)this.sourceCount;
+            var startPos = (float)(sourceIndex - this.sourceIndex) / this.sourceCount;
+            var stopPos = (float)(sourceIndex + sourceCount - this.sourceIndex) / this.sourceCount;
             if (startPos >= 0 && startPos <= 1 && stopPos >= 0 && stopPos <= 1)
             {
                 waveCanvas.InitExtraSelection(startPos, stopPos);
@@ -344,23 +342,23 @@ namespace Minolio.SoundProcessor.GUI.Components
             }
             // BASS packs the left level in the low word and the right level in the high word.
             int level = Bass.BASS_ChannelGetLevel((int)audioEnvironment.Runtime.AudioSource);
-            var l = Utils.SampleTo32Bit(Utils.LowWord(level));
-            var h = Utils.SampleTo32Bit(Utils.HighWord(level));
+            var left = Utils.SampleTo32Bit(Utils.LowWord(level));
+            var right = Utils.SampleTo32Bit(Utils.HighWord(level));
             // A negative level while playing is drawn as 1.
-            if (l < 0 && audioEnvironment.Runtime.AudioPlayer.ActivePlaying)
+            if (left < 0 && audioEnvironment.Runtime.AudioPlayer.ActivePlaying)
             {
-                l = 1;
+                left = 1;
             }
-            if (h < 0 && audioEnvironment.Runtime.AudioPlayer.ActivePlaying)
+            if (right < 0 && audioEnvironment.Runtime.AudioPlayer.ActivePlaying)
             {
-                h = 1;
+                right = 1;
             }
 
             // Levels are scaled by the player volume, so the meter shows what is heard.
-            l *= audioEnvironment.Runtime.AudioPlayer.Volume;
-            h *= audioEnvironment.Runtime.AudioPlayer.Volume;
+            left *= audioEnvironment.Runtime.AudioPlayer.Volume;
+            right *= audioEnvironment.Runtime.AudioPlayer.Volume;
 
-            volumeToolStripItemTemplate.DrawLevels(l, h);
+            volumeToolStripItemTemplate.DrawLevels(left, right);
 
             // The auto-pause limit is 10 s times the slider value. Any limit below 1 s turns the
             // feature off and resets the counter. For example, a value of 0.5 gives a 5 s limit,

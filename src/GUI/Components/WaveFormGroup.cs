@@ -134,9 +134,9 @@ namespace Minolio.SoundProcessor.GUI.Components
             {
                 bool stopSelection = false;
 
-                foreach (WaveForm waveForm2 in Controls)
+                foreach (WaveForm otherWaveForm in Controls)
                 {
-                    if (waveForm2.Focused)
+                    if (otherWaveForm.Focused)
                     {
                         stopSelection = true;
                     }
@@ -148,11 +148,11 @@ namespace Minolio.SoundProcessor.GUI.Components
                 }
             };
             // A copied part opens as a new view that takes on the sender's tag and edit flags.
-            waveForm.CopyData += (sender, audioEnvironment1, sourceIndex1, sourceCount1) =>
+            waveForm.CopyData += (sender, copiedEnvironment, copiedIndex, copiedCount) =>
             {
                 InitSelection(((WaveForm)sender).SourceIndex, ((WaveForm)sender).SourceCount);
 
-                add(audioEnvironment1, sourceIndex1, sourceCount1, (int)((WaveForm)sender).Tag, ((WaveForm)sender).OfftimeEdited, ((WaveForm)sender).RuntimeEdited);
+                add(copiedEnvironment, copiedIndex, copiedCount, (int)((WaveForm)sender).Tag, ((WaveForm)sender).OfftimeEdited, ((WaveForm)sender).RuntimeEdited);
             };
 
             waveForm.Width = ClientSize.Width - Padding.Left - Padding.Right;

@@ -18,7 +18,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 
         private float _angle;
         private int _markIndex;
-        private int _detalingLength;
+        private int _detailLength;
         private int _markDistance;
         private bool _labelOnOtherSide;
         private bool _labelUpsideDown;
@@ -32,7 +32,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
             _minValue = double.IsNaN(minValue) ? 0 : minValue;
             _maxValue = double.IsNaN(maxValue) ? 1 : maxValue;
             _angle = 4.712389f;
-            _detalingLength = 1;
+            _detailLength = 1;
             _markIndex = 3;
             _markDistance = 30;
             _labelUpsideDown = false;
@@ -62,11 +62,11 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 			double expectedInterval = _markDistance / realDistance * range;
 
             double exponent = Math.Floor(Math.Log10(expectedInterval));
-			double mantiss = Math.Pow(10.0, (double)(Math.Log10(expectedInterval) - exponent));
+			double mantissa = Math.Pow(10.0, Math.Log10(expectedInterval) - exponent);
 			
 			int index = _markModificators.Length - 1;
 			for(int i = 1; i < _markModificators.Length; i++) 
-				if(mantiss < _markModificators[i]) 
+				if(mantissa < _markModificators[i]) 
 				{ 
 					index = i - 1;
 					break;
@@ -81,11 +81,11 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 			}
 
 			double mark = Math.Pow(10.0, exponent) * _markModificators[index];
-			float mrk = (float)(mark / range * realDistance);
+			float markLength = (float)(mark / range * realDistance);
 			
 			// Keeps shrinking the step until at least two ticks fit on the axis; halving tells the
 			// caller that the ticks between the ends are drawn as small detail ticks.
-			while(mrk > realDistance / 2)
+			while(markLength > realDistance / 2)
 			{ 
 				halving = true;
 				
@@ -97,7 +97,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 				}
 
 				mark = Math.Pow(10.0, exponent) * _markModificators[index];
-				mrk = (float)(mark / range * realDistance);
+				markLength = (float)(mark / range * realDistance);
 			}
 
 			return (Math.Pow(10.0, exponent) * _markModificators[index]);
@@ -107,7 +107,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 		/// Draws one tick at value mark along outer..end, with an optional label, and returns
 		/// through endDistance how far the tick and label reach.
 		/// </summary>
-		private void DrawMark(Graphics _g, double mark, float length, 
+		private void DrawMark(Graphics g, double mark, float length, 
 			string label, Point labelPosition, Point outer, Point end, out Point endDistance) 
 		{
 			PointF normal = PointF.Empty;
@@ -115,13 +115,13 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 			PointF e, f;
 			if(_labelOnOtherSide) 
 			{ 
-				e = (PointF)end;
-				f = (PointF)outer;
+				e = end;
+				f = outer;
 			} 
 			else 
 			{ 
-				e = (PointF)outer;
-				f = (PointF)end;
+				e = outer;
+				f = end;
 			}
 
 
@@ -130,18 +130,18 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 			if(_minValue < _maxValue) 
 			{ 
 				if(mark > _maxValue) 
-					normal = (PointF)f;
+					normal = f;
 
 				if(mark < _minValue) 
-					normal = (PointF)e;
+					normal = e;
 			} 
 			else 
 			{ 
 				if(mark < _maxValue) 
-					normal = (PointF)f;
+					normal = f;
 
 				if(mark > _minValue) 
-					normal = (PointF)e;
+					normal = e;
 			}
 
 			double factor, range;
@@ -167,19 +167,19 @@ namespace Minolio.SoundProcessor.GUI.Primitives
                    e.Y + (float)(factor * (f.Y - e.Y))); 
             }
 		
-			PointF vec = new PointF((float)(end.X - outer.X), (float)(end.Y - outer.Y));
+			PointF vec = new PointF(end.X - outer.X, end.Y - outer.Y);
 
-			double length2 = Math.Sqrt((double)(vec.X * vec.X + vec.Y * vec.Y));
+			double length2 = Math.Sqrt(vec.X * vec.X + vec.Y * vec.Y);
 			if(length2 > 0) 
 				vec = new PointF((float)(1 / length2 * vec.X), (float)(1 / length2 * vec.Y));
 
 			// Rotates the unit axis direction by _angle to get the tick direction; the default of
 			// about 3π/2 puts ticks at a right angle to the axis.
-			float _normalX = (float)(Math.Cos(-_angle) * vec.X + Math.Sin(-_angle) * vec.Y);
-			float _normalY = (float)(-Math.Sin(-_angle) * vec.X + Math.Cos(-_angle) * vec.Y);
+			float normalX = (float)(Math.Cos(-_angle) * vec.X + Math.Sin(-_angle) * vec.Y);
+			float normalY = (float)(-Math.Sin(-_angle) * vec.X + Math.Cos(-_angle) * vec.Y);
 
-			PointF vector = new PointF(length * _normalX, 
-										length * _normalY);
+			PointF vector = new PointF(length * normalX, 
+										length * normalY);
 
 			// With a gap the tick is centred on the axis line instead of starting from it.
 			if(_gap) 
@@ -188,36 +188,36 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 			PointF endPoint = new PointF(normal.X + vector.X, 
 				normal.Y + vector.Y);
 
-			if(_g != null) 
-                _g.DrawLine(Pens.Black, (int)normal.X, (int)normal.Y, 
+			if(g != null) 
+                g.DrawLine(Pens.Black, (int)normal.X, (int)normal.Y, 
 					(int)endPoint.X, (int)endPoint.Y);
 			
 			endDistance = new Point(-(int)vector.X, -(int)vector.Y);
 
-			if(label != "" && _g != null) 
+			if(label != "" && g != null) 
 			{ 
-				SizeF perem = _g.MeasureString(label, _font);
+				SizeF labelSize = g.MeasureString(label, _font);
 				
 				float dx, dy;
 				if(!_labelUpsideDown) 
 				{ 
-					dx = normal.X + vector.X * 1.2f + 0.5f * _normalX * perem.Width;
-					dy = normal.Y + vector.Y * 1.2f + 0.5f * _normalY * perem.Height;
+					dx = normal.X + vector.X * 1.2f + 0.5f * normalX * labelSize.Width;
+					dy = normal.Y + vector.Y * 1.2f + 0.5f * normalY * labelSize.Height;
 				} 
 				else 
 				{ 
-					dx = normal.X - 0.5f * _normalX * perem.Width - _normalX * 3;
-					dy = normal.Y - 0.5f * _normalY * perem.Height - _normalY * 3;
+					dx = normal.X - 0.5f * normalX * labelSize.Width - normalX * 3;
+					dy = normal.Y - 0.5f * normalY * labelSize.Height - normalY * 3;
 				}
 
-				float x1 = dx - perem.Width / 2;
-				float y1 = dy - perem.Height / 2;
-				float w = perem.Width;
-				float h = perem.Height;
+				float x1 = dx - labelSize.Width / 2;
+				float y1 = dy - labelSize.Height / 2;
+				float w = labelSize.Width;
+				float h = labelSize.Height;
 
 				RectangleF place = new RectangleF(x1, y1, w, h);
 
-				_g.DrawString(label, _font, Brushes.Black, place, _format);
+				g.DrawString(label, _font, Brushes.Black, place, _format);
 				
 				// Turns the label centre into an offset from the tick base; scaling it by 2.3
 				// leaves room beyond the label.
@@ -241,15 +241,15 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 
 			Point endMark;
 			ArrayList marks = new ArrayList();
-			ArrayList detaling = null;
+			ArrayList details = null;
 
 			if(double.IsNaN(_minValue) || double.IsNaN(_maxValue)) 
                 return;
 
 			bool halving;
-			int length = (int)Math.Sqrt((double)((startPoint.X - endPoint.X) *
+			int length = (int)Math.Sqrt((startPoint.X - endPoint.X) *
 				( startPoint.X - endPoint.X) + ( startPoint.Y - 
-				endPoint.Y) * ( startPoint.Y - endPoint.Y)));
+				endPoint.Y) * ( startPoint.Y - endPoint.Y));
             
 			double mark = Interval(length, out halving);
 			// Ticks run from the lower to the upper value, also on a reversed axis.
@@ -279,32 +279,32 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 				helpMark += mark;
 			}
 
-			detaling = null;
+			details = null;
 			if(halving) 
 			{ 
-				detaling = new ArrayList();
+				details = new ArrayList();
 				if(marks.Count > 2) 
 				{ 
 					for(int i = 1; i < marks.Count - 1; i++)
-						detaling.Add(marks[i]);
+						details.Add(marks[i]);
 				}
 				// When halving, only the two outer ticks keep labels and the inner ones become
 				// detail ticks. This reads marks[0], so marks must not be empty.
 				marks = new ArrayList() { marks[0], marks[marks.Count - 1]};
 			}
 
-			if(detaling == null) 
+			if(details == null) 
 			{ 
-				detaling = new ArrayList();
+				details = new ArrayList();
 				
-				int length1 = (int)Math.Sqrt((double)((startPoint.X - endPoint.X) *
+				int length1 = (int)Math.Sqrt((startPoint.X - endPoint.X) *
 					(startPoint.X - endPoint.X) + (startPoint.Y - endPoint.Y) * 
-								  (startPoint.Y - endPoint.Y)));
-				detaling = new ArrayList();
+								  (startPoint.Y - endPoint.Y));
+				details = new ArrayList();
 				bool halv;
 				double mark1 = Interval(length1, out halv);
 
-				int s1 = 0;
+				int subdivisions = 0;
 
 				if(_markMultipliers.Length != _markModificators.Length) 
 					return;
@@ -312,34 +312,34 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 				// Finds which modifier the step uses and splits it into that multiplier plus 1
 				// sub-intervals. Example: a step of 2 uses multiplier 1, giving 2 parts of 1.
 				if(mark1 > 0) { 
-				double pr = Math.Pow(10.0, Math.Log10(mark1) - 
+				double mantissa = Math.Pow(10.0, Math.Log10(mark1) - 
 					Math.Floor(Math.Log10(mark1)));
 
 				for(int i = 0; i < _markModificators.Length; i ++) 
-					if(Math.Abs(pr - _markModificators[i]) < 0.001) 
-						s1 = _markMultipliers[i] + 1;
+					if(Math.Abs(mantissa - _markModificators[i]) < 0.001) 
+						subdivisions = _markMultipliers[i] + 1;
 				}
 
-				double s2 = mark1 / s1;
+				double subStep = mark1 / subdivisions;
 
 				if(marks.Count > 0) 
 				{ 
 					// Adds detail ticks below the first labelled tick down to the lower value.
-					double current = (double)marks[0] - s2;
+					double current = (double)marks[0] - subStep;
 					while(current > lower) 
 					{ 
-						detaling.Add(current);
-						current -= s2;
+						details.Add(current);
+						current -= subStep;
 					}					
 				}
 
 				for(int i = 0; i < marks.Count; i++) 
 				{ 
-					for(int j = 1; j < s1; j++) 
+					for(int j = 1; j < subdivisions; j++) 
 					{ 
-						double d = (double)marks[i] + j * s2;
+						double d = (double)marks[i] + j * subStep;
 						if(d <= upper) 
-							detaling.Add(d);
+							details.Add(d);
 					}					
 				}
 			}
@@ -350,25 +350,25 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 			{ 
 				for(int i = 0; i < marks.Count; i++) 
 				{ 
-					double mrk = (double)marks[i];
+					double markValue = (double)marks[i];
 					// Snaps floating-point residue such as 1e-17 to zero so the label reads "0".
-					if(Math.Abs(mrk) < 1e-15) 
-						mrk = 0;
+					if(Math.Abs(markValue) < 1e-15) 
+						markValue = 0;
 
 					StringBuilder sb = new StringBuilder();
-					sb.AppendFormat(_toStringFormat, mrk);
+					sb.AppendFormat(_toStringFormat, markValue);
 
 					DrawMark(g, (double)marks[i], _markIndex, sb.ToString(), new Point(0,0), 
 						startPoint, endPoint, out endMark);
 
-					double a = Math.Sqrt((double)(inner.X * inner.X + inner.Y * inner.Y));
-					double b = Math.Sqrt((double)(endMark.X * endMark.X + endMark.Y * endMark.Y));
+					double a = Math.Sqrt(inner.X * inner.X + inner.Y * inner.Y);
+					double b = Math.Sqrt(endMark.X * endMark.X + endMark.Y * endMark.Y);
 					if(a < b) 
 						inner = endMark;
 				}
 			}
-			for(int i = 0; i < detaling.Count; i++) 
-				DrawMark(g, (double)detaling[i], _detalingLength, "", new Point(0,0), 
+			for(int i = 0; i < details.Count; i++) 
+				DrawMark(g, (double)details[i], _detailLength, "", new Point(0,0), 
 					startPoint, endPoint, out endMark);
 		}
 	}

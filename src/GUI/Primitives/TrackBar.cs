@@ -11,11 +11,11 @@ namespace Minolio.SoundProcessor.GUI.Primitives
     /// </summary>
     internal class TrackBar : Control
     {
-        private EventHandler av;
+        private EventHandler valueChanged;
         public event EventHandler ValueChanged
         {
-            add { av += value; }
-            remove { av -= value; }
+            add { valueChanged += value; }
+            remove { valueChanged -= value; }
         }
 
         private Orientation orientation;
@@ -25,20 +25,20 @@ namespace Minolio.SoundProcessor.GUI.Primitives
             set { if (orientation != value) { orientation = value; Invalidate(); } }
         }
 
-        private float v;
+        private float trackValue;
         public Color BarColor;
         public Color SelColor;
 
         public float Value
         {
-            get { return v; }
+            get { return trackValue; }
             set
             {
                 // Out-of-range input is clamped rather than rejected, so 1.7 becomes 1 and -0.2
                 // becomes 0; NaN matches none of the tests and leaves the old value.
-                if (value >= 0f & value <= 1f) v = value;
-                if (value < 0f) v = 0f;
-                if (value > 1f) v = 1f;
+                if (value >= 0f & value <= 1f) trackValue = value;
+                if (value < 0f) trackValue = 0f;
+                if (value > 1f) trackValue = 1f;
                 Invalidate();
                 // Raised on every assignment, even when the clamped value equals the old one, so
                 // handlers can see repeated notifications.
@@ -74,7 +74,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 
         protected virtual void OnValueChanged()
         {
-            if (av != null) av(this, EventArgs.Empty);
+            if (valueChanged != null) valueChanged(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -112,12 +112,12 @@ namespace Minolio.SoundProcessor.GUI.Primitives
                 int position = (orientation == Orientation.Horizontal ? ClientRectangle.Width : ClientRectangle.Height);
                 // Subtracting one maps Value 1 onto the last pixel. Example: width 200 and Value
                 // 0.5 gives Math.Round(99.5) = 100.
-                position = (int)Math.Round(v * (position - 1));
+                position = (int)Math.Round(trackValue * (position - 1));
 
                 Rectangle barRect = ClientRectangle;
 
                 Rectangle gradientRect;
-                System.Drawing.Drawing2D.LinearGradientMode grLiM;
+                System.Drawing.Drawing2D.LinearGradientMode gradientMode;
                 Rectangle selbarRect;
 
                 if (orientation == Orientation.Horizontal)
@@ -132,7 +132,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
                     // The gradient rectangle is half the bar thickness and flips on tiling, so the
                     // colours mirror across the bar middle.
                     gradientRect.Height = gradientRect.Height / 2;
-                    grLiM = System.Drawing.Drawing2D.LinearGradientMode.Vertical;
+                    gradientMode = System.Drawing.Drawing2D.LinearGradientMode.Vertical;
                     selbarRect = barRect;
                     selbarRect.X = 0;
                     selbarRect.Width = position;
@@ -143,7 +143,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
                     barRect.Height -= 1;
                     gradientRect = barRect;
                     gradientRect.Width = gradientRect.Width / 2;
-                    grLiM = System.Drawing.Drawing2D.LinearGradientMode.Horizontal;
+                    gradientMode = System.Drawing.Drawing2D.LinearGradientMode.Horizontal;
                     selbarRect = barRect;
                     selbarRect.Y = 0;
                     selbarRect.Height = position;
@@ -151,13 +151,13 @@ namespace Minolio.SoundProcessor.GUI.Primitives
 
                 using (System.Drawing.Drawing2D.LinearGradientBrush gradient =
                     new System.Drawing.Drawing2D.LinearGradientBrush(gradientRect,
-                        barColor1, barColor2, grLiM))
+                        barColor1, barColor2, gradientMode))
                 {
                     gradient.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipXY;
                     e.Graphics.FillRectangle(gradient, barRect);
                     using (System.Drawing.Drawing2D.LinearGradientBrush selgradient =
                         new System.Drawing.Drawing2D.LinearGradientBrush(gradientRect,
-                            selColor1, selColor2, grLiM))
+                            selColor1, selColor2, gradientMode))
                     {
                         selgradient.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipXY;
                         e.Graphics.FillRectangle(selgradient, selbarRect);
@@ -229,7 +229,7 @@ namespace Minolio.SoundProcessor.GUI.Primitives
                 int max = (orientation == Orientation.Horizontal ? Size.Width : Size.Height) - 1;
                 // Drags outside the control give positions below 0 or above max, which the Value
                 // setter clamps.
-                Value = (float)pos / (float)max;               
+                Value = (float)pos / max;               
             }
         }
 

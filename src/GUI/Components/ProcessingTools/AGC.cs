@@ -66,7 +66,7 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
                 label.Text = Global.Languages[Global.LanguageIndex].PT_Depth + " = " + ((float)trackBar.Value / 10).ToString() + " %";
                 // The label is dimmed when the slider equals the applied (Offtime) level, which
                 // shows there is nothing left to apply.
-                label.Enabled = trackBar.Value == (int)((1f - audioEnvironment.Offtime.AGC.MinLevel) * 1000f) ? false : true;
+                label.Enabled = trackBar.Value != (int)((1f - audioEnvironment.Offtime.AGC.MinLevel) * 1000f);
 
                 OnValueChanged();
             });

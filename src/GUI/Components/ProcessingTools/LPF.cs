@@ -77,8 +77,7 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
 
                     // The label is enabled only while the live cutoff differs from the applied
                     // one, marking unapplied changes.
-                    label.Enabled = trackBar.Value != audioEnvironment.Offtime.LowPassFilter.CutOffFruquency
-                        ? true : false;
+                    label.Enabled = trackBar.Value != audioEnvironment.Offtime.LowPassFilter.CutOffFruquency;
 
                     OnValueChanged();
 			    };
@@ -101,7 +100,7 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
             trackBar.Value = (int)audioEnvironment.Runtime.LPF.CutOffFruquency;
 
 			// True when the cutoff sits at the maximum, meaning the filter is effectively off.
-			return trackBar.Value == trackBar.Maximum ? true : false;
+			return trackBar.Value == trackBar.Maximum;
 		}
 		
 		public void Reset()

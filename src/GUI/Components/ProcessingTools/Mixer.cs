@@ -63,7 +63,7 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
 				if (audioEnvironment != null)
 				{
 					//switch mixer state
-					audioEnvironment.Runtime.Mixer.Enabled = (trackBar.Value == 0 ? true : false);
+					audioEnvironment.Runtime.Mixer.Enabled = trackBar.Value == 0;
 					//update isEnabled of label
 					label.Text = (trackBar.Value == 0 ? Settings.Global.Languages[Settings.Global.LanguageIndex].PD_Mono : Settings.Global.Languages[Settings.Global.LanguageIndex].PD_Stereo);
 					label.Enabled = (trackBar.Value == 0 && !audioEnvironment.Offtime.Mixer.Enabled) ||

@@ -340,7 +340,7 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
         {
             // Read before the Sync calls, because those can fire ValueChanged and reset the tag to
             // -1.
-            var wTag = (int) waveForm.Tag;
+            var waveFormTag = (int) waveForm.Tag;
 
             this.waveForm = waveForm;
             audioEnvironment = waveForm.audioEnvironment;
@@ -365,12 +365,12 @@ namespace Minolio.SoundProcessor.GUI.Components.ProcessingTools
                 presetTool.PresetMenu.Tag = 0;
                 waveForm.Tag = 0;
             }
-            else if (wTag != -1)
+            else if (waveFormTag != -1)
             {
                 // The stored index stays valid: deleting a preset updates every waveform's index.
-                presetTool.PresetMenu.Text = presetTool.PresetMenu.DropDown.Items[wTag].Text;
-                presetTool.PresetMenu.Tag = wTag;
-                waveForm.Tag = wTag;
+                presetTool.PresetMenu.Text = presetTool.PresetMenu.DropDown.Items[waveFormTag].Text;
+                presetTool.PresetMenu.Tag = waveFormTag;
+                waveForm.Tag = waveFormTag;
             }
             else
             {
