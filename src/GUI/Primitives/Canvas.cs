@@ -249,8 +249,8 @@ namespace Minolio.SoundProcessor.GUI.Primitives
             // 200x100 and 100x200 both give 2. A zero width gives infinity, or NaN when both sides
             // are zero.
             float aspect = (Width <= Height) ?
-                (float)Height / (float)Width :
-                (float)Width / (float)Height;
+                (float)Height / Width :
+                (float)Width / Height;
 
             gluPerspective(45.0, aspect, 0.01, 10000.0);
 

@@ -9,7 +9,7 @@ namespace Minolio.SoundProcessor.GUI.Templates
 {
     class AutoPauseToolStripItemTemplate : ToolStripTrackBar
     {
-        int seconds;
+        int secondsWidth;
         bool red;
 
         public AutoPauseToolStripItemTemplate()
@@ -23,14 +23,14 @@ namespace Minolio.SoundProcessor.GUI.Templates
         public void DrawSeconds(float seconds, bool red)
         {
             this.red = red;
-            this.seconds = (int)(seconds * (Width - 3));
+            secondsWidth = (int)(seconds * (Width - 3));
             Invalidate();
         }
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
             // Red when focused and flagged, black when focused only, silver when not focused.
-            e.Graphics.FillRectangle(Focused ? red ? Brushes.Red : Brushes.Black : Brushes.Silver, 1, 0,  seconds, Height);
+            e.Graphics.FillRectangle(Focused ? red ? Brushes.Red : Brushes.Black : Brushes.Silver, 1, 0,  secondsWidth, Height);
         }
     }
 }
