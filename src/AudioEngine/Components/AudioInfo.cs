@@ -152,14 +152,8 @@ namespace Minolio.SoundProcessor.AudioEngine.Components {
 				ext = "";
 			}
 
-            #region NEW
-
             initialTime = ParseFileName(Path.GetFileNameWithoutExtension(tags.channelinfo.filename));
-
-            #endregion
 		}
-
-        #region NEW
 
         /// <summary>
         /// Parses file name and returns date from this name.
@@ -197,7 +191,5 @@ namespace Minolio.SoundProcessor.AudioEngine.Components {
 
             return result;
         }
-        
-        #endregion
     }
 }

@@ -18,7 +18,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         public event EventHandler LoadFile;
         public event EventHandler UnloadFile;
 
-        public bool Loaded { get { return (streamHandle == 0 ? false : true); } }
+        public bool Loaded { get { return streamHandle != 0; } }
         public long Position 
         {
             get
@@ -104,7 +104,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 return false;
             }
             
-            // Hack
+            // A 32-bit file is opened again as a float stream.
             if (Info.BitDepth == 32)
             {
                 unload();

@@ -90,20 +90,20 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 return -1;
             }
 
-            int inputChannels = audioSource.Info.Channels;
+            int outputChannels = audioSource.Info.Channels;
             // Mono input stays mono; a source with two or more channels is written with the
             // caller's channel count, which only takes the first one or two of them.
-            if (inputChannels >= 2) inputChannels = channels;
+            if (outputChannels >= 2) outputChannels = channels;
 
             long freeSpace = new DriveInfo(Path.GetPathRoot(path)).AvailableFreeSpace;
 
             // Rough size estimate plus a 1,000,000-byte margin. The cast to long keeps a large
             // span from overflowing int; e.g. 44,100,000 × 16 / 8 × 2 ≈ 176 MB.
-            if ((long)sourceCount * audioSource.Info.BitDepth / 8 * inputChannels + 1000000 > freeSpace) return -1;
+            if ((long)sourceCount * audioSource.Info.BitDepth / 8 * outputChannels + 1000000 > freeSpace) return -1;
 
             // 32-bit float input is given to the FLAC writer as 16-bit, while 8- and 16-bit depths
             // pass through unchanged.
-            FlacWriter flacWriter = new FlacWriter(path, inputChannels, audioSource.Info.SampleRate, audioSource.Info.BitDepth == 32 ? 16 : audioSource.Info.BitDepth);
+            FlacWriter flacWriter = new FlacWriter(path, outputChannels, audioSource.Info.SampleRate, audioSource.Info.BitDepth == 32 ? 16 : audioSource.Info.BitDepth);
 
             int readData;
 
@@ -115,9 +115,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 if (audioSource.Info.BitDepth == 8)
                 {
                     // Each read is one second of interleaved source samples; fileData holds the
-                    // same second after it is cut down to inputChannels.
+                    // same second after it is cut down to outputChannels.
                     byte[] data = new byte[audioSource.Info.SampleRate * audioSource.Info.Channels];
-                    byte[] fileData = new byte[audioSource.Info.SampleRate * inputChannels];
+                    byte[] fileData = new byte[audioSource.Info.SampleRate * outputChannels];
 
                     do
                     {
@@ -151,17 +151,17 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                                     // Frame number times output channels; e.g. with 4 source
                                     // channels and stereo output, i = 8 is frame 2 and goes to
                                     // index 4.
-                                    int index = i / audioSource.Info.Channels * inputChannels;
+                                    int index = i / audioSource.Info.Channels * outputChannels;
 
                                     fileData[index] = data[i];
                                     // Only the first channel, or the first two, are kept; any
                                     // higher source channels are dropped.
-                                    if (inputChannels == 2) fileData[index + 1] = data[i + 1];
+                                    if (outputChannels == 2) fileData[index + 1] = data[i + 1];
                                 }
 
                                 // The FLAC Write overloads are given a sample count, whereas the
                                 // WAV path below passes a byte count.
-                                flacWriter.Write(fileData, readData / audioSource.Info.Channels * inputChannels);
+                                flacWriter.Write(fileData, readData / audioSource.Info.Channels * outputChannels);
                             }
                             else
                             {
@@ -190,7 +190,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 if (audioSource.Info.BitDepth == 16)
                 {
                     short[] data = new short[audioSource.Info.SampleRate * audioSource.Info.Channels];
-                    short[] fileData = new short[audioSource.Info.SampleRate * inputChannels];
+                    short[] fileData = new short[audioSource.Info.SampleRate * outputChannels];
 
                     do
                     {
@@ -217,13 +217,13 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                             {
                                 for (int i = 0; i < readData; i += audioSource.Info.Channels)
                                 {
-                                    int index = i / audioSource.Info.Channels * inputChannels;
+                                    int index = i / audioSource.Info.Channels * outputChannels;
 
                                     fileData[index] = data[i];
-                                    if (inputChannels == 2) fileData[index + 1] = data[i + 1];
+                                    if (outputChannels == 2) fileData[index + 1] = data[i + 1];
                                 }
 
-                                flacWriter.Write(fileData, readData / audioSource.Info.Channels * inputChannels);
+                                flacWriter.Write(fileData, readData / audioSource.Info.Channels * outputChannels);
                             }
                             else
                             {
@@ -252,7 +252,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 if (audioSource.Info.BitDepth == 32)
                 {
                     float[] data = new float[audioSource.Info.SampleRate * audioSource.Info.Channels];
-                    float[] fileData = new float[audioSource.Info.SampleRate * inputChannels];
+                    float[] fileData = new float[audioSource.Info.SampleRate * outputChannels];
 
                     do
                     {
@@ -279,13 +279,13 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                             {
                                 for (int i = 0; i < readData; i += audioSource.Info.Channels)
                                 {
-                                    int index = i / audioSource.Info.Channels * inputChannels;
+                                    int index = i / audioSource.Info.Channels * outputChannels;
 
                                     fileData[index] = data[i];
-                                    if (inputChannels == 2) fileData[index + 1] = data[i + 1];
+                                    if (outputChannels == 2) fileData[index + 1] = data[i + 1];
                                 }
 
-                                flacWriter.Write(fileData, readData / audioSource.Info.Channels * inputChannels);
+                                flacWriter.Write(fileData, readData / audioSource.Info.Channels * outputChannels);
                             }
                             else
                             {
@@ -322,17 +322,17 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 return -1;
             }
 
-            int inputChannels = audioSource.Info.Channels;
-            if (inputChannels >= 2) inputChannels = channels;
+            int outputChannels = audioSource.Info.Channels;
+            if (outputChannels >= 2) outputChannels = channels;
             
             // GetPathRoot needs a rooted path; a relative path gives an empty root, and DriveInfo
             // then throws.
             long freeSpace = new DriveInfo(Path.GetPathRoot(path)).AvailableFreeSpace;
 
-            if ((long)sourceCount * audioSource.Info.BitDepth / 8 * inputChannels + 1000000 > freeSpace) return -1;
+            if ((long)sourceCount * audioSource.Info.BitDepth / 8 * outputChannels + 1000000 > freeSpace) return -1;
 
             // The last argument makes the writer create the file at once, before any data is read.
-            WaveWriter wavWriter = new WaveWriter(path, inputChannels, audioSource.Info.SampleRate, audioSource.Info.BitDepth, true);
+            WaveWriter wavWriter = new WaveWriter(path, outputChannels, audioSource.Info.SampleRate, audioSource.Info.BitDepth, true);
 
 
             int readData;
@@ -343,7 +343,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 if (audioSource.Info.BitDepth == 8)
                 {
                     byte[] data = new byte[audioSource.Info.SampleRate * audioSource.Info.Channels];
-                    byte[] fileData = new byte[audioSource.Info.SampleRate * inputChannels];
+                    byte[] fileData = new byte[audioSource.Info.SampleRate * outputChannels];
 
                     do
                     {
@@ -370,13 +370,13 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                             {
                                 for (int i = 0; i < readData; i += audioSource.Info.Channels)
                                 {
-                                    int index = i / audioSource.Info.Channels * inputChannels;
+                                    int index = i / audioSource.Info.Channels * outputChannels;
 
                                     fileData[index] = data[i];
-                                    if (inputChannels == 2) fileData[index + 1] = data[i + 1];
+                                    if (outputChannels == 2) fileData[index + 1] = data[i + 1];
                                 }
 
-                                wavWriter.Write(fileData, readData / audioSource.Info.Channels * inputChannels);
+                                wavWriter.Write(fileData, readData / audioSource.Info.Channels * outputChannels);
                             }
                             else
                             {
@@ -405,7 +405,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 if (audioSource.Info.BitDepth == 16)
                 {
                     short[] data = new short[audioSource.Info.SampleRate * audioSource.Info.Channels];
-                    short[] fileData = new short[audioSource.Info.SampleRate * inputChannels];
+                    short[] fileData = new short[audioSource.Info.SampleRate * outputChannels];
 
                     do
                     {
@@ -432,15 +432,15 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                             {
                                 for (int i = 0; i < readData; i += audioSource.Info.Channels)
                                 {
-                                    int index = i / audioSource.Info.Channels * inputChannels;
+                                    int index = i / audioSource.Info.Channels * outputChannels;
 
                                     fileData[index] = data[i];
-                                    if (inputChannels == 2) fileData[index + 1] = data[i + 1];
+                                    if (outputChannels == 2) fileData[index + 1] = data[i + 1];
                                 }
 
                                 // Here the length is in bytes: 2 bytes per 16-bit sample, so 100
                                 // stereo samples are 200 bytes.
-                                wavWriter.Write(fileData, readData / audioSource.Info.Channels * inputChannels * 2);
+                                wavWriter.Write(fileData, readData / audioSource.Info.Channels * outputChannels * 2);
                             }
                             else
                             {
@@ -469,7 +469,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 if (audioSource.Info.BitDepth == 32)
                 {
                     float[] data = new float[audioSource.Info.SampleRate * audioSource.Info.Channels];
-                    float[] fileData = new float[audioSource.Info.SampleRate * inputChannels];
+                    float[] fileData = new float[audioSource.Info.SampleRate * outputChannels];
 
                     do
                     {
@@ -496,14 +496,14 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                             {
                                 for (int i = 0; i < readData; i += audioSource.Info.Channels)
                                 {
-                                    int index = i / audioSource.Info.Channels * inputChannels;
+                                    int index = i / audioSource.Info.Channels * outputChannels;
 
                                     fileData[index] = data[i];
-                                    if (inputChannels == 2) fileData[index + 1] = data[i + 1];
+                                    if (outputChannels == 2) fileData[index + 1] = data[i + 1];
                                 }
 
                                 // 4 bytes per float sample; e.g. 100 float samples are 400 bytes.
-                                wavWriter.Write(fileData, readData / audioSource.Info.Channels * inputChannels * 4);
+                                wavWriter.Write(fileData, readData / audioSource.Info.Channels * outputChannels * 4);
                             }
                             else
                             {

@@ -56,7 +56,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             {
                 // This is the largest delay, in samples, between neighbouring channels. At 44100
                 // Hz it is 44100 / 27500 ≈ 1.604.
-                return (double)audioSource.Info.SampleRate / 27500.0;
+                return audioSource.Info.SampleRate / 27500.0;
             }
         }
 
@@ -272,7 +272,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             // cos((270 - alpha)°) equals -sin(alpha), so the result runs from +maxShift at alpha =
             // -90 through 0 at alpha = 0 to -maxShift at alpha = 90. At 48000 Hz and alpha = 30 it
             // is 1.745 * -0.5 = -0.873 samples per microphone step.
-            return (double)audioSource.Info.SampleRate * (double)Math.Cos((Math.PI / 180.0) * (double)(180 - alpha + 90)) / 27500.0;
+            return audioSource.Info.SampleRate * Math.Cos((Math.PI / 180.0) * (180 - alpha + 90)) / 27500.0;
         }
 
 
@@ -365,16 +365,16 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     data[i2] = prevBlock8[i2];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (byte)Math.Round((1 - t) * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (byte)Math.Round((1 - t) * (data[(j + 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[(len - 1) * channels + i2] += (byte)Math.Round((1 - t) * (double)(lastBlock8[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + i2] += (byte)Math.Round((1 - t) * (lastBlock8[i2] - data[(len - 1) * channels + i2]));
                 }
             }
             else
             {
                 for (int i2 = 0; i2 < channels; i2++)
                 {
-                    double x = (double)(Math.Abs(i2 - (channels - 1))) * -shift;
+                    double x = Math.Abs(i2 - (channels - 1)) * -shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -399,9 +399,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     // prevBlock supplies the neighbour of the first frame.
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] += (byte)Math.Round(t * (double)(data[(j - 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (byte)Math.Round(t * (data[(j - 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[i2] += (byte)Math.Round(t * (double)(prevBlock8[i2] - data[i2]));
+                    data[i2] += (byte)Math.Round(t * (prevBlock8[i2] - data[i2]));
                 }
             }
         }
@@ -478,16 +478,16 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     data[i2] = prevBlock16[i2];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (short)Math.Round((1 - t) * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (short)Math.Round((1 - t) * (data[(j + 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[(len - 1) * channels + i2] += (short)Math.Round((1 - t) * (double)(lastBlock16[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + i2] += (short)Math.Round((1 - t) * (lastBlock16[i2] - data[(len - 1) * channels + i2]));
                 }
             }
             else
             {
                 for (int i2 = 0; i2 < channels; i2++)
                 {
-                    double x = (double)(Math.Abs(i2 - (channels - 1))) * -shift;
+                    double x = Math.Abs(i2 - (channels - 1)) * -shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -510,9 +510,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     lastBlock16[i2] = data[(len - 1) * channels + i2];
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] += (short)Math.Round(t * (double)(data[(j - 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (short)Math.Round(t * (data[(j - 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[i2] += (short)Math.Round(t * (double)(prevBlock16[i2] - data[i2]));
+                    data[i2] += (short)Math.Round(t * (prevBlock16[i2] - data[i2]));
                 }
             }
         }
@@ -590,16 +590,16 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     data[i2] = prevBlock32[i2];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (float)((1 - t) * (double)(data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (float)((1 - t) * (data[(j + 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[(len - 1) * channels + i2] += (float)((1 - t) * (double)(lastBlock32[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + i2] += (float)((1 - t) * (lastBlock32[i2] - data[(len - 1) * channels + i2]));
                 }
             }
             else
             {
                 for (int i2 = 0; i2 < channels; i2++)
                 {
-                    double x = (double)(Math.Abs(i2 - (channels - 1))) * -shift;
+                    double x = Math.Abs(i2 - (channels - 1)) * -shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -622,9 +622,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     lastBlock32[i2] = data[(len - 1) * channels + i2];
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] += (float)(t * (double)(data[(j - 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + i2] += (float)(t * (data[(j - 1) * channels + i2] - data[j * channels + i2]));
                     }
-                    data[i2] += (float)(t * (double)(prevBlock32[i2] - data[i2]));
+                    data[i2] += (float)(t * (prevBlock32[i2] - data[i2]));
                 }
             }
         }

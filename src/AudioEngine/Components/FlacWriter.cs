@@ -45,7 +45,6 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         private int channels;
         private int sampleRate;
         private int[] buffer;
-        private bool res;
 
         /// <summary>
         /// Settings must be applied before init_file, since libFLAC accepts them only before
@@ -59,11 +58,11 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             this.sampleRate = sampleRate;
 
             context = FLAC__stream_encoder_new();
-            res = FLAC__stream_encoder_set_channels(context, channels);
-            res = FLAC__stream_encoder_set_bits_per_sample(context, bitDepth);
-            res = FLAC__stream_encoder_set_sample_rate(context, sampleRate);
+            FLAC__stream_encoder_set_channels(context, channels);
+            FLAC__stream_encoder_set_bits_per_sample(context, bitDepth);
+            FLAC__stream_encoder_set_sample_rate(context, sampleRate);
             // Compression level 5 is libFLAC's default balance between speed and size.
-            res = FLAC__stream_encoder_set_compression_level(context, 5);
+            FLAC__stream_encoder_set_compression_level(context, 5);
             if (FLAC__stream_encoder_init_file(context, path, IntPtr.Zero, IntPtr.Zero) != 0)
             {
                 FLAC__stream_encoder_delete(context);

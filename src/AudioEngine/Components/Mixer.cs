@@ -39,15 +39,15 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     // Channel 0 of the mix takes all source channels (-1), and every other slot is
                     // set to 0. Slot 1 also takes all channels, so stereo output keeps the downmix
                     // on both sides.
-                    BASS_BFX_MIX b = new BASS_BFX_MIX(audioSource.Info.Channels);
-                    for (Int32 i = 0; i < b.lChannel.Length; i++)
-                        b.lChannel[i] = 0;
+                    BASS_BFX_MIX mix = new BASS_BFX_MIX(audioSource.Info.Channels);
+                    for (Int32 i = 0; i < mix.lChannel.Length; i++)
+                        mix.lChannel[i] = 0;
 
-                    b.lChannel[0] = (BASSFXChan)(-1);
-                    if (b.lChannel.Length > 1)
-                        b.lChannel[1] = (BASSFXChan)(-1);
+                    mix.lChannel[0] = (BASSFXChan)(-1);
+                    if (mix.lChannel.Length > 1)
+                        mix.lChannel[1] = (BASSFXChan)(-1);
 
-                    Bass.BASS_FXSetParameters(fx, b);
+                    Bass.BASS_FXSetParameters(fx, mix);
                 }
                 else
                     Bass.BASS_FXSetParameters(fx, new BASS_BFX_MIX(audioSource.Info.Channels));
@@ -64,7 +64,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 // its place in the BASS effect chain.
                 fx = Bass.BASS_ChannelSetFX(audioSource, BASSFXType.BASS_FX_BFX_MIX, 7);
                 // Downmixing is switched on automatically for sources with more than two channels.
-                Enabled = audioSource.Info.Channels > 2 ? true : false;
+                Enabled = audioSource.Info.Channels > 2;
             });
 
             audioSource.UnloadFile += new EventHandler(delegate(Object sender, EventArgs e)

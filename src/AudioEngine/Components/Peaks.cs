@@ -58,7 +58,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             }
             // Decimal division with Ceiling counts the partial tail block too. Example: 1,000,001
             // / 520 gives 1924 blocks, the last one holding a single value.
-            peaksCount = (int)Math.Ceiling((decimal)SourceCount / (decimal)step);
+            peaksCount = (int)Math.Ceiling((decimal)SourceCount / step);
 
             // The leftover that the main loops do not read; it is read as one shorter final block
             // after the loop ends.
@@ -119,7 +119,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
             int sampleCount = 0;
             int j = 0;
-            int cnl = audioEnvironment.Offtime.AudioSource.Info.Channels;
+            int sourceChannels = audioEnvironment.Offtime.AudioSource.Info.Channels;
 
             switch (audioEnvironment.Offtime.AudioSource.Info.BitDepth)
             {               
@@ -134,42 +134,42 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                                 onStop = false;
                                 return;
                             }
-                            int cnt = audioEnvironment.Offtime.AudioSource.GetData(buffer8, step);
+                            int readCount = audioEnvironment.Offtime.AudioSource.GetData(buffer8, step);
 
                             // A zero-length read leaves sampleCount unchanged, so the loop tries
                             // the same block again rather than advancing.
-                            if (!cnt.Equals(0))
+                            if (!readCount.Equals(0))
                             {
                                 long peak = Un4seen.Bass.Utils.GetLevel2(buffer8, 1, -1, -1);
 
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
 
                                 sampleCount += step;
                                 j = sampleCount / step;
                                 // Progress is the fraction of slots filled. Example: after the
                                 // third block j is 3 and with 10 slots progress is 2/9.
-                                this.progress = (float)(j - 1) / (float)(this[0].Length - 1);
+                                this.progress = (float)(j - 1) / (this[0].Length - 1);
                            
                             }
                         }
                         if (!rest.Equals(0))
                         {
-                            int tst = audioEnvironment.Offtime.AudioSource.GetData(buffer8, rest);
-                            if (!tst.Equals(0))
+                            int restCount = audioEnvironment.Offtime.AudioSource.GetData(buffer8, rest);
+                            if (!restCount.Equals(0))
                             {
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer8, 1, -1, tst);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer8, 1, -1, restCount);
 
-                                int s = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.HighWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                             }
                         }
                         this.progress = 1f;
@@ -183,63 +183,63 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                                 onStop = false;
                                 return;
                             }
-                            int cnt = audioEnvironment.Offtime.AudioSource.GetData(buffer16, step);
+                            int readCount = audioEnvironment.Offtime.AudioSource.GetData(buffer16, step);
 
-                            if (!cnt.Equals(0))
+                            if (!readCount.Equals(0))
                             {
-                                int fcnt = buffer16.Length;
-                                if (cnl > 1)
+                                int measuredCount = buffer16.Length;
+                                if (sourceChannels > 1)
                                 {
                                     // Keeps only the first channel of each interleaved frame by
                                     // compacting it to the front of the buffer, then measures just
                                     // that compacted part.
-                                    for (int i=0; i < buffer16.Length; i += cnl)
+                                    for (int i=0; i < buffer16.Length; i += sourceChannels)
                                     {
-                                        buffer16[i / cnl] = buffer16[i];
+                                        buffer16[i / sourceChannels] = buffer16[i];
                                     }
-                                    // After compacting, only step / cnl values are meaningful.
-                                    // Example: step 520 with cnl 2 leaves 260.
-                                    fcnt /= cnl;
+                                    // After compacting, only step / sourceChannels values are
+                                    // meaningful. Example: step 520 with 2 channels leaves 260.
+                                    measuredCount /= sourceChannels;
                                 }
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer16, 1, 0, fcnt);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer16, 1, 0, measuredCount);
 
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
 
                                 sampleCount += step;
                                 j = sampleCount / step;
-                                this.progress = (float)(j - 1) / (float)(this[0].Length - 1);
+                                this.progress = (float)(j - 1) / (this[0].Length - 1);
 
                             }
                         }
                         if (!rest.Equals(0))
                         {
-                            int tst = audioEnvironment.Offtime.AudioSource.GetData(buffer16, rest);
+                            int restCount = audioEnvironment.Offtime.AudioSource.GetData(buffer16, rest);
                             // The tail uses the count actually read rather than rest, so a short
                             // final read still measures only real data.
-                            int fcnt = tst;                            
-                            if (cnl > 1)
+                            int measuredCount = restCount;                            
+                            if (sourceChannels > 1)
                             {
-                                for (int i = 0; i < tst; i += cnl)
+                                for (int i = 0; i < restCount; i += sourceChannels)
                                 {
-                                    buffer16[i / cnl] = buffer16[i];
+                                    buffer16[i / sourceChannels] = buffer16[i];
                                 }
-                                fcnt /= cnl;
+                                measuredCount /= sourceChannels;
                             }
-                            if (!tst.Equals(0))
+                            if (!restCount.Equals(0))
                             {
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer16, 1, -1, fcnt);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer16, 1, -1, measuredCount);
 
-                                int s = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.HighWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                             }
                         }
                         this.progress = 1f;
@@ -253,56 +253,56 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                                 onStop = false;
                                 return;
                             }
-                            int cnt = audioEnvironment.Offtime.AudioSource.GetData(buffer32, step);
+                            int readCount = audioEnvironment.Offtime.AudioSource.GetData(buffer32, step);
 
-                            if (!cnt.Equals(0))
+                            if (!readCount.Equals(0))
                             {
-                                int fcnt = buffer32.Length;
-                                if (cnl > 1)
+                                int measuredCount = buffer32.Length;
+                                if (sourceChannels > 1)
                                 {
-                                    for (int i = 0; i < buffer32.Length; i += cnl)
+                                    for (int i = 0; i < buffer32.Length; i += sourceChannels)
                                     {
-                                        buffer32[i / cnl] = buffer32[i];
+                                        buffer32[i / sourceChannels] = buffer32[i];
                                     }
-                                    fcnt /= cnl;
+                                    measuredCount /= sourceChannels;
                                 }
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer32, 1, 0, fcnt);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer32, 1, 0, measuredCount);
 
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
 
                                 sampleCount += step;
                                 j = sampleCount / step;
-                                this.progress = (float)(j - 1) / (float)(this[0].Length - 1);
+                                this.progress = (float)(j - 1) / (this[0].Length - 1);
 
                             }
                         }
                         if (!rest.Equals(0))
                         {
-                            int tst = audioEnvironment.Offtime.AudioSource.GetData(buffer32, rest);                            
-                            int fcnt = tst;
-                            if (cnl > 1)
+                            int restCount = audioEnvironment.Offtime.AudioSource.GetData(buffer32, rest);                            
+                            int measuredCount = restCount;
+                            if (sourceChannels > 1)
                             {
-                                for (int i = 0; i < tst; i += cnl)
+                                for (int i = 0; i < restCount; i += sourceChannels)
                                 {
-                                    buffer32[i / cnl] = buffer32[i];
+                                    buffer32[i / sourceChannels] = buffer32[i];
                                 }
-                                fcnt /= cnl;
+                                measuredCount /= sourceChannels;
                             }                            
-                            if (!tst.Equals(0))
+                            if (!restCount.Equals(0))
                             {
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer32, 1, -1, fcnt);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer32, 1, -1, measuredCount);
 
-                                int s = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.HighWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                             }
                         }
                         this.progress = 1f;
@@ -332,52 +332,52 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                                 onStop = false;
                                 return;
                             }
-                            int cnt = audioEnvironment.Offtime.AudioSource.GetData(buffer8, step);
+                            int readCount = audioEnvironment.Offtime.AudioSource.GetData(buffer8, step);
 
-                            if (!cnt.Equals(0))
+                            if (!readCount.Equals(0))
                             {
                                 long peak = Un4seen.Bass.Utils.GetLevel2(buffer8, Channels, -1, -1);
 
                                 // The peak level is split into its high and low words; each word
                                 // is split again so four values are stored per block.
-                                int h = Un4seen.Bass.Utils.HighWord(peak);
-                                int s = Un4seen.Bass.Utils.LowWord(peak); 
+                                int nextLevels = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak); 
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                                 //L
-                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(h));
+                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(nextLevels));
                                 //R
-                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(h));
+                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(nextLevels));
 
                                 sampleCount += step;
                                 // Example: after the second block of 520, j = 2 * 1040 / 520 = 4,
                                 // the first free pair of slots.
                                 j = 2 * sampleCount / step;
-                                this.progress = (float)(j - 1) / (float)(this[0].Length - 1);
+                                this.progress = (float)(j - 1) / (this[0].Length - 1);
                                 
                             }
                         }
                         if (!rest.Equals(0))
                         {
-                            int tst = audioEnvironment.Offtime.AudioSource.GetData(buffer8, rest);
-                            if (!tst.Equals(0))
+                            int restCount = audioEnvironment.Offtime.AudioSource.GetData(buffer8, rest);
+                            if (!restCount.Equals(0))
                             {
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer8, Channels, -1, tst);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer8, Channels, -1, restCount);
 
-                                int h = Un4seen.Bass.Utils.HighWord(peak);
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int nextLevels = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                                 //L
-                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(h));
+                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(nextLevels));
                                 //R
-                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(h));
+                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(nextLevels));
                             }
                         }
                         this.progress = 1f;
@@ -391,47 +391,47 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                                 onStop = false;
                                 return;
                             }
-                            int cnt = audioEnvironment.Offtime.AudioSource.GetData(buffer16, step);
+                            int readCount = audioEnvironment.Offtime.AudioSource.GetData(buffer16, step);
 
-                            if (!cnt.Equals(0))
+                            if (!readCount.Equals(0))
                             {
                                 long peak = Un4seen.Bass.Utils.GetLevel2(buffer16, Channels, -1, -1);
 
-                                int h = Un4seen.Bass.Utils.HighWord(peak);
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int nextLevels = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                                 //L
-                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(h));
+                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(nextLevels));
                                 //R
-                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(h));
+                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(nextLevels));
 
                                 sampleCount += step;
                                 j = 2 * sampleCount / step;
-                                this.progress = (float)(j - 1) / (float)(this[0].Length - 1);                                
+                                this.progress = (float)(j - 1) / (this[0].Length - 1);                                
                             }
                         }
                         if (!rest.Equals(0))
                         {
-                            int tst = audioEnvironment.Offtime.AudioSource.GetData(buffer16, rest);
-                            if (!tst.Equals(0))
+                            int restCount = audioEnvironment.Offtime.AudioSource.GetData(buffer16, rest);
+                            if (!restCount.Equals(0))
                             {
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer16, Channels, -1, tst);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer16, Channels, -1, restCount);
 
-                                int h = Un4seen.Bass.Utils.HighWord(peak);
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int nextLevels = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                                 //L
-                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(h));
+                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(nextLevels));
                                 //R
-                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(h));
+                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(nextLevels));
                             }
                         }
                         this.progress = 1f;
@@ -445,48 +445,48 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                                 onStop = false;
                                 return;
                             }
-                            int cnt = audioEnvironment.Offtime.AudioSource.GetData(buffer32, step);
+                            int readCount = audioEnvironment.Offtime.AudioSource.GetData(buffer32, step);
 
-                            if (!cnt.Equals(0))
+                            if (!readCount.Equals(0))
                             {
                                 long peak = Un4seen.Bass.Utils.GetLevel2(buffer32, Channels, -1, -1);
 
-                                int h = Un4seen.Bass.Utils.HighWord(peak);
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int nextLevels = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                                 //L
-                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(h));
+                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(nextLevels));
                                 //R
-                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(h));
+                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(nextLevels));
 
                                 sampleCount += step;
                                 j = 2 * sampleCount / step;
-                                this.progress = (float)(j - 1) / (float)(this[0].Length - 1);
+                                this.progress = (float)(j - 1) / (this[0].Length - 1);
 
                             }
                         }
                         if (!rest.Equals(0))
                         {
-                            int tst = audioEnvironment.Offtime.AudioSource.GetData(buffer32, rest);
-                            if (!tst.Equals(0))
+                            int restCount = audioEnvironment.Offtime.AudioSource.GetData(buffer32, rest);
+                            if (!restCount.Equals(0))
                             {
-                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer32, Channels, -1, tst);
+                                long peak = Un4seen.Bass.Utils.GetLevel2(buffer32, Channels, -1, restCount);
 
-                                int h = Un4seen.Bass.Utils.HighWord(peak);
-                                int s = Un4seen.Bass.Utils.LowWord(peak);
+                                int nextLevels = Un4seen.Bass.Utils.HighWord(peak);
+                                int levels = Un4seen.Bass.Utils.LowWord(peak);
 
                                 //L
-                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(s));
+                                this[0][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(levels));
                                 //R
-                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(s));
+                                this[1][j] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(levels));
                                 //L
-                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(h));
+                                this[0][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.LowWord(nextLevels));
                                 //R
-                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(h));
+                                this[1][j + 1] = Un4seen.Bass.Utils.SampleTo32Bit(Un4seen.Bass.Utils.HighWord(nextLevels));
                             }
                         }
                         this.progress = 1f;
@@ -498,9 +498,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         /// Maps a 0 to 1 fraction of the built range back to an absolute source position. Example:
         /// 0.25 of 1,000,000 from index 5000 gives 255,000. The cast truncates toward zero.
         /// </summary>
-        public int FramePerToSourcePosition(float framePer)
+        public int FractionToSourcePosition(float fraction)
         {
-            int position = (int)(framePer * SourceCount);
+            int position = (int)(fraction * SourceCount);
             return position + SourceIndex;
         }
     }

@@ -22,12 +22,12 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         /// <summary>
         /// Temporary FLAC files go in a per-user folder under local application data.
         /// </summary>
-        private static string tsDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Minolio";
+        private static string localDataDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Minolio";
         /// <summary>
         /// Delimiters for pulling the utterance text and the confidence out of the JSON reply by
         /// plain string splitting.
         /// </summary>
-        private static string[] seps = new[] {":[{\"utterance\":\"", "\",\"confidence\":", "}]}\n"};
+        private static string[] replySeparators = new[] {":[{\"utterance\":\"", "\",\"confidence\":", "}]}\n"};
 
         public SpeechRecognizer(AudioSource audioSource)
         {
@@ -56,21 +56,21 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         private double getLevel8(byte[] data, int dataLength)
         {
             var channels = audioSource.Info.Channels;
-            var byteLength = dataLength/channels;
+            var frames = dataLength/channels;
             double average = 0;
-            for (var i = 0; i < byteLength; i++)
+            for (var i = 0; i < frames; i++)
             {
-                var tmpData = 0;
+                var sum = 0;
                 for (var c = 0; c < channels; c++)
                 {
                     // Unsigned bytes are centred on 128, so the offset is taken off first.
-                    tmpData += data[i*channels + c] - 128;
+                    sum += data[i*channels + c] - 128;
                 }
-                tmpData /= channels;
-                tmpData = Math.Abs(tmpData);
-                average += tmpData;
+                sum /= channels;
+                sum = Math.Abs(sum);
+                average += sum;
             }
-            average /= byteLength;
+            average /= frames;
             return average;
         }
 
@@ -78,53 +78,53 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         private int compress8(byte[] data, int dataLength)
         {
             var channels = audioSource.Info.Channels;
-            var byteLength = dataLength/channels;
-            var newByteLength = byteLength/srFactor;
+            var frames = dataLength/channels;
+            var newFrames = frames/srFactor;
 
-            for (var i = 0; i < byteLength; i++)
+            for (var i = 0; i < frames; i++)
             {
-                var tmpData = 0;
+                var sum = 0;
                 for (var c = 0; c < channels; c++)
                 {
-                    tmpData += data[i*channels + c];
+                    sum += data[i*channels + c];
                 }
-                tmpData /= channels;
+                sum /= channels;
                 // Writing back into data[i] is safe in place, because index i is always at or
                 // before the frames still to be read.
-                data[i] = (byte) tmpData;
+                data[i] = (byte) sum;
             }
 
             // Trailing frames that do not fill a whole group of srFactor are dropped.
-            for (var i = 0; i < newByteLength; i++)
+            for (var i = 0; i < newFrames; i++)
             {
-                var tmpData = 0;
+                var sum = 0;
                 for (var c = 0; c < srFactor; c++)
                 {
-                    tmpData += data[i*srFactor + c];
+                    sum += data[i*srFactor + c];
                 }
-                tmpData /= srFactor;
-                data[i] = (byte) tmpData;
+                sum /= srFactor;
+                data[i] = (byte) sum;
             }
-            return newByteLength;
+            return newFrames;
         }
 
         private double getLevel16(short[] data, int dataLength)
         {
             var channels = audioSource.Info.Channels;
-            var byteLength = dataLength / channels;
+            var frames = dataLength / channels;
             double average = 0;
-            for (var i = 0; i < byteLength; i++)
+            for (var i = 0; i < frames; i++)
             {
-                var tmpData = 0;
+                var sum = 0;
                 for (var c = 0; c < channels; c++)
                 {
-                    tmpData += data[i * channels + c];
+                    sum += data[i * channels + c];
                 }
-                tmpData /= channels;
-                tmpData = Math.Abs(tmpData);
-                average += tmpData;
+                sum /= channels;
+                sum = Math.Abs(sum);
+                average += sum;
             }
-            average /= byteLength;
+            average /= frames;
             return average;
         }
 
@@ -132,31 +132,31 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
         private int compress16(short[] data, int dataLength)
         {
             var channels = audioSource.Info.Channels;
-            var byteLength = dataLength/channels;
-            var newByteLength = byteLength / srFactor;
+            var frames = dataLength/channels;
+            var newFrames = frames / srFactor;
 
-            for (var i = 0; i < byteLength; i++)
+            for (var i = 0; i < frames; i++)
             {
-                var tmpData = 0;
+                var sum = 0;
                 for (var c = 0; c < channels; c++)
                 {
-                    tmpData += data[i*channels + c];
+                    sum += data[i*channels + c];
                 }
-                tmpData /= channels;
-                data[i] = (short) tmpData;
+                sum /= channels;
+                data[i] = (short) sum;
             }
 
-            for (var i = 0; i < newByteLength; i++)
+            for (var i = 0; i < newFrames; i++)
             {
-                var tmpData = 0;
+                var sum = 0;
                 for (var c = 0; c < srFactor; c++)
                 {
-                    tmpData += data[i * srFactor + c];
+                    sum += data[i * srFactor + c];
                 }
-                tmpData /= srFactor;
-                data[i] = (short)tmpData;
+                sum /= srFactor;
+                data[i] = (short)sum;
             }
-            return newByteLength;
+            return newFrames;
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             {
                 return "";
             }
-            var results = phrase.Split(seps, StringSplitOptions.RemoveEmptyEntries);
+            var results = phrase.Split(replySeparators, StringSplitOptions.RemoveEmptyEntries);
             if (results == null || results.Length != 3 || results[2].Length < 3)
             {
                 return "";
@@ -234,17 +234,17 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                 return new Comments();
             }
 
-            if (!Directory.Exists(tsDir))
+            if (!Directory.Exists(localDataDir))
             {
-                Directory.CreateDirectory(tsDir);
+                Directory.CreateDirectory(localDataDir);
             }
             var index = 0;
             // Picks the first free numbered file name so existing files are not overwritten.
             do
             {
                 ++index;
-            } while (File.Exists(tsDir + "\\" + index + ".flac"));
-            var fileName = tsDir + "\\" + index + ".flac";
+            } while (File.Exists(localDataDir + "\\" + index + ".flac"));
+            var fileName = localDataDir + "\\" + index + ".flac";
 
             comments = new Comments();
 
@@ -261,17 +261,17 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
                 do
                 {
-                    int byteLength = audioSource.GetData(buffer8, buffer8.Length);
-                    if (byteLength != 0)
+                    int readLength = audioSource.GetData(buffer8, buffer8.Length);
+                    if (readLength != 0)
                     {
                         try
                         {
                             // The level is taken over the whole buffer, including stale data past
-                            // byteLength on a short last read.
+                            // readLength on a short last read.
                             level = getLevel8(buffer8, buffer8.Length);
                             average += level;
-                            var newByteLength = compress8(buffer8, byteLength);
-                            writer.Write(buffer8, newByteLength);
+                            var newLength = compress8(buffer8, readLength);
+                            writer.Write(buffer8, newLength);
                         }
                         catch (Exception)
                         {
@@ -353,15 +353,15 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
                 do
                 {
-                    var byteLength = audioSource.GetData(buffer16, buffer16.Length);
-                    if (byteLength != 0)
+                    var readLength = audioSource.GetData(buffer16, buffer16.Length);
+                    if (readLength != 0)
                     {
                         try
                         {
                             level = getLevel16(buffer16, buffer16.Length);
                             average += level;
-                            var newByteLength = compress16(buffer16, byteLength);
-                            writer.Write(buffer16, newByteLength);
+                            var newLength = compress16(buffer16, readLength);
+                            writer.Write(buffer16, newLength);
                         }
                         catch (Exception)
                         {

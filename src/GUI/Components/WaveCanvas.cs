@@ -161,8 +161,8 @@ namespace Minolio.SoundProcessor.GUI.Components
                 // ordered so startIndex is never greater than stopIndex.
                 if (start != stop && SelectionChanged != null)
                 {
-                    int startIndex = peaks.FramePerToSourcePosition(start < stop ? start : stop);
-                    int stopIndex = peaks.FramePerToSourcePosition(start < stop ? stop : start);
+                    int startIndex = peaks.FractionToSourcePosition(start < stop ? start : stop);
+                    int stopIndex = peaks.FractionToSourcePosition(start < stop ? stop : start);
                     
                     OnSelectionChanged(startIndex, stopIndex);
                 }
