@@ -298,10 +298,10 @@ namespace Minolio.SoundProcessor.Model
 		{		
 			if (noise)
 			{
-				if ((selectionStop - selectionStart) * (float) audioInfo.ActiveRegionLength <= 3 * audioInfo.SampleRate) return true; 
+				if ((selectionStop - selectionStart) * audioInfo.ActiveRegionLength <= 3 * audioInfo.SampleRate) return true; 
 				return false;
 			}
-			if ((selectionStop - selectionStart) * (float) audioInfo.ActiveRegionLength > 2 * audioInfo.SampleRate * audioInfo.Channels) return true;
+			if ((selectionStop - selectionStart) * audioInfo.ActiveRegionLength > 2 * audioInfo.SampleRate * audioInfo.Channels) return true;
 			return false;
 		}
 
@@ -490,7 +490,7 @@ namespace Minolio.SoundProcessor.Model
 
 			#region Update downloading
 			bool newVersion = false;
-			string nvUrl = "";
+			string newVersionUrl = "";
 			if (!arg_hideInit)
 			{
 				invoke(() => listener.OnUpdateStatusMessage(Resources.Strings[Culture].V_CheckingForUpdates + " ..."));
@@ -513,20 +513,20 @@ namespace Minolio.SoundProcessor.Model
 				{
 					try
 					{
-						string xd = Encoding.UTF8.GetString(webClient.DownloadData("https://vendor.example/products/recorders/sp.xml"));
+						string xml = Encoding.UTF8.GetString(webClient.DownloadData("https://vendor.example/products/recorders/sp.xml"));
 						XmlDocument doc = new XmlDocument();
 						doc.XmlResolver = null;
-						doc.LoadXml(xd);
-						string[] nvFields = doc.GetElementsByTagName("Version")[0].InnerText.Split('.');
-						string[] cvFields = Application.ProductVersion.Split('.');
+						doc.LoadXml(xml);
+						string[] newVersionFields = doc.GetElementsByTagName("Version")[0].InnerText.Split('.');
+						string[] currentVersionFields = Application.ProductVersion.Split('.');
 
-						for (int i = 0; i < Math.Min(nvFields.Length, cvFields.Length); ++i)
+						for (int i = 0; i < Math.Min(newVersionFields.Length, currentVersionFields.Length); ++i)
 						{
-							if (Convert.ToInt32((nvFields[i])) != Convert.ToInt32((cvFields[i])))
+							if (Convert.ToInt32(newVersionFields[i]) != Convert.ToInt32(currentVersionFields[i]))
 							{
-								if (Convert.ToInt32(nvFields[i]) > Convert.ToInt32(cvFields[i]))
+								if (Convert.ToInt32(newVersionFields[i]) > Convert.ToInt32(currentVersionFields[i]))
 								{
-									nvUrl = doc.GetElementsByTagName("Link")[0].InnerText;
+									newVersionUrl = doc.GetElementsByTagName("Link")[0].InnerText;
 									newVersion = true;
 								}
 								break;
@@ -566,7 +566,7 @@ namespace Minolio.SoundProcessor.Model
 
 			invoke(() => listener.HideInitDialog());
 
-			if (newVersion) invoke(()=>listener.OnNewVersionAvailable(nvUrl));
+			if (newVersion) invoke(()=>listener.OnNewVersionAvailable(newVersionUrl));
 		}
 		#region Thread-safe GUI Updating
 		private void invoke0(Delegate method)		=> listener.Invoke(method, null);

@@ -73,7 +73,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             long activeRegionLength = info.ActiveRegionLength;
 
             // проверить необходимое колво памяти и доступное на диске
-            long availableFreeSpace = new DriveInfo(Path.GetPathRoot((string)path)).AvailableFreeSpace;
+            long availableFreeSpace = new DriveInfo(Path.GetPathRoot(path)).AvailableFreeSpace;
             // Example: 88200 values, 16 bits, 2 output channels: 88200 * 16 / 8 * 2 + 1000000 =
             // 1352800 bytes. The 1000000 is extra headroom.
             long neededSpace = activeRegionLength * info.BitDepth / 8
@@ -85,13 +85,13 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
 
             AudioStreamWriter writer;
             // The extension is lower-cased, so ".WAV" and ".wav" pick the same writer.
-            string format = Path.GetExtension((string)path).ToLower();
+            string format = Path.GetExtension(path).ToLower();
 
             switch (format)
             {
-                case ".wav":    writer = new WavWriter((string)path, info.OutputChannels, info.SampleRate, info.BitDepth); break;
-                case ".flac":   writer = new FlacWriter((string)path, info.OutputChannels, info.SampleRate, info.BitDepth); break;
-                default: throw new FileFormatIsNotSupportedException(String.Format("Can't save \"{0}\" file. Extension \"{1}\" is unknown.", (string)path, format));
+                case ".wav":    writer = new WavWriter(path, info.OutputChannels, info.SampleRate, info.BitDepth); break;
+                case ".flac":   writer = new FlacWriter(path, info.OutputChannels, info.SampleRate, info.BitDepth); break;
+                default: throw new FileFormatIsNotSupportedException(String.Format("Can't save \"{0}\" file. Extension \"{1}\" is unknown.", path, format));
             }
 
             saving = new Thread(save);
@@ -130,32 +130,32 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                         return;
                     }
 
-                    int readed = ((AudioFileStream)audioStream).GetData(data, data.Length);
-                    Utils.CropAudioData(data, readed);
+                    int readCount = ((AudioFileStream)audioStream).GetData(data, data.Length);
+                    Utils.CropAudioData(data, readCount);
 
                     // Zero means the stream ended before the end of the selection.
-                    if (readed == 0) break;
+                    if (readCount == 0) break;
 
                     // Shorten the last block so nothing past the selection is written.
-                    if (totallyWritten + readed >= activeRegionLength) readed = (int)(activeRegionLength - totallyWritten);
-                    if (readed <= 0) break;
+                    if (totallyWritten + readCount >= activeRegionLength) readCount = (int)(activeRegionLength - totallyWritten);
+                    if (readCount <= 0) break;
             
             
                     // Keep only the first channel of each frame, plus the second if the output is
                     // stereo. Example: 88200 values from 2 channels become 44100 mono values.
                     if (info.Channels != info.OutputChannels)
                     {
-                        for (int i = 0, k = 0; i < readed; i += info.Channels, k += info.OutputChannels)
+                        for (int i = 0, k = 0; i < readCount; i += info.Channels, k += info.OutputChannels)
                         {
                             outputData[k] = data[i];
                             if (info.OutputChannels == 2) outputData[k + 1] = data[i + 1];
                         }
-                        writer.Write(outputData, readed / info.Channels * info.OutputChannels);
+                        writer.Write(outputData, readCount / info.Channels * info.OutputChannels);
                     }
                     else 
-                        writer.Write(data, readed);
+                        writer.Write(data, readCount);
 
-                    totallyWritten += readed;
+                    totallyWritten += readCount;
 
                     // Progress is measured from the selection start and runs 0 to 100.
                     progress = (int)Math.Round((float)(audioStream.Position - info.ActiveRegionIndex) / info.ActiveRegionLength * 100);

@@ -64,11 +64,11 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             prevBlock32 = new float[info.Channels];
             lastBlock32 = new float[info.Channels];
             // Whole frames of carry-over history per channel times channels. Stereo at 44100 Hz:
-            // 1*(int)1.6036 = 1, so q = 2. Four channels at 48000 Hz: (int)(3*1.745) = 5, so q =
-            // 20.
-            int q = info.Channels * (int)((info.Channels - 1) * Math.Abs(maxShift));
-            prevBlocks32 = new float[q];
-            lastBlocks32 = new float[q];
+            // 1*(int)1.6036 = 1, so blocksLength = 2. Four channels at 48000 Hz:
+            // (int)(3*1.745) = 5, so blocksLength = 20.
+            int blocksLength = info.Channels * (int)((info.Channels - 1) * Math.Abs(maxShift));
+            prevBlocks32 = new float[blocksLength];
+            lastBlocks32 = new float[blocksLength];
         }
 
         public override void ProcessData(float[] data, int dataLength, long streamPosition)
@@ -94,24 +94,24 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
 
                 Array.Copy(data, 0, buffer32, 0, length);
 
-                int a = 0;
-                double max = double.MinValue;
+                int bestAlpha = 0;
+                double maxLevel = double.MinValue;
                 // Keeps the angle whose shifted channels sum to the largest mean level, i.e. where
                 // they add most in phase.
-                for (int al = -90; al <= 90; al += step)
+                for (int trialAlpha = -90; trialAlpha <= 90; trialAlpha += step)
                 {
                     Array.Copy(data, 0, buffer32, 0, length);
-                    move32(buffer32, length, alphaToShift(al));
+                    move32(buffer32, length, alphaToShift(trialAlpha));
                     double level = getLevel32(buffer32, length);
-                    if (level > max)
+                    if (level > maxLevel)
                     {
-                        a = al;
-                        max = level;
+                        bestAlpha = trialAlpha;
+                        maxLevel = level;
                     }
                 }
 
-                optAlpha = a;
-                shift = alphaToShift(a);
+                optAlpha = bestAlpha;
+                shift = alphaToShift(bestAlpha);
             }
 
             if (mode == 0)
@@ -192,15 +192,15 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             {
                 for (int c = 0; c < channels; c++)
                 {
-                    double temp = c * shift;
+                    double delay = c * shift;
                     // Splits into whole and fractional delay. Example: 1.6 gives blockShift 1 and
                     // fraction 0.6.
-                    int blockShift = (int)temp;
-                    double _shift;
+                    int blockShift = (int)delay;
+                    double fraction;
                     if (blockShift != 0)
-                        _shift = temp % blockShift;
+                        fraction = delay % blockShift;
                     else
-                        _shift = temp;
+                        fraction = delay;
 
                     if (blockShift != 0)
                     {
@@ -231,25 +231,25 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                     data[0 * channels + c] = prevBlock32[c];
 
                     // Blends each sample toward its successor by one less the fractional delay, so
-                    // with the one-sample delay the channel is delayed by blockShift + _shift.
+                    // with the one-sample delay the channel is delayed by blockShift + fraction.
                     for (int i = 0; i < length - 1; i++)
                     {
-                        data[i * channels + c] += (float)((1 - _shift) * (data[(i + 1) * channels + c] - data[i * channels + c]));
+                        data[i * channels + c] += (float)((1 - fraction) * (data[(i + 1) * channels + c] - data[i * channels + c]));
                     }
-                    data[(length - 1) * channels + c] += (float)((1 - _shift) * (lastBlock32[c] - data[(length - 1) * channels + c]));
+                    data[(length - 1) * channels + c] += (float)((1 - fraction) * (lastBlock32[c] - data[(length - 1) * channels + c]));
                 }
             }
             else
             {
                 for (int c = 0; c < channels; c++)
                 {
-                    double temp = (channels - 1 - c) * (-shift);
-                    int blockShift = (int)temp;
-                    double _shift;
+                    double delay = (channels - 1 - c) * (-shift);
+                    int blockShift = (int)delay;
+                    double fraction;
                     if (blockShift != 0)
-                        _shift = temp % blockShift;
+                        fraction = delay % blockShift;
                     else
-                        _shift = temp;
+                        fraction = delay;
 
                     if (blockShift != 0)
                     {
@@ -271,8 +271,8 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                     // predecessor, and frame 0 blends toward the previous block's last sample.
                     lastBlock32[c] = data[(length - 1) * channels + c];
                     for (int i = length - 1; i > 0; i--)
-                        data[i * channels + c] += (float)(_shift * (data[(i - 1) * channels + c] - data[i * channels + c]));
-                    data[0 * channels + c] += (float)(_shift * (prevBlock32[c] - data[0 * channels + c]));
+                        data[i * channels + c] += (float)(fraction * (data[(i - 1) * channels + c] - data[i * channels + c]));
+                    data[0 * channels + c] += (float)(fraction * (prevBlock32[c] - data[0 * channels + c]));
                 }
             }
         }

@@ -107,7 +107,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components {
 						}
 					}
 
-					progress = (int)Math.Round((float)(audioStream.Position - start) / (float)Math.Min(stop, minimumBlock) * 100f);
+					progress = (int)Math.Round((float)(audioStream.Position - start) / Math.Min(stop, minimumBlock) * 100f);
 				}
 
 				// Keeps a minimum found before the first full step when no step completed.

@@ -100,9 +100,9 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
             float[] data = new float[info.Channels * info.SampleRate];
             audioStream.Position = startPosition;
             int dataIndex = 0;
-            int totallyReaded = 0;
+            int totalRead = 0;
 
-            while (totallyReaded < activeRegionLength)
+            while (totalRead < activeRegionLength)
             {
                 // An abort returns without End and leaves Peaks partly filled.
                 if (onAbort)
@@ -112,7 +112,7 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                 }
                 int needToRead = step;
                 // The last step is cut short at the end of the selection.
-                if (totallyReaded + step >= activeRegionLength) needToRead = (int)(activeRegionLength - totallyReaded);
+                if (totalRead + step >= activeRegionLength) needToRead = (int)(activeRegionLength - totalRead);
 
                 for (int i = 0; i < Peaks.Count; i++)
                 {
@@ -128,25 +128,25 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Components
                     // A step longer than the one-second buffer is read in buffer-sized chunks.
                     if (needToRead < data.Length) count = needToRead;
 
-                    int readed = ((AudioFileStream)audioStream).GetData(data, count);
-                    Utils.CropAudioData(data, readed);
+                    int readCount = ((AudioFileStream)audioStream).GetData(data, count);
+                    Utils.CropAudioData(data, readCount);
 
                     for (int i = 0; i < Peaks.Count; i++)
                     {
                         // Starting at i and stepping by Channels visits only channel i of each
                         // frame.
-                        for (int j = i; j < readed; j += info.Channels)
+                        for (int j = i; j < readCount; j += info.Channels)
                         {
                             if (data[j] < Peaks[i][dataIndex])
-                                Peaks[i][dataIndex] = (float)(data[j]);
+                                Peaks[i][dataIndex] = data[j];
                             if (data[j] > Peaks[i][dataIndex + 1])
-                                Peaks[i][dataIndex + 1] = (float)(data[j]);
+                                Peaks[i][dataIndex + 1] = data[j];
                         }
                     }
                     needToRead -= count;
                 }
                 
-                totallyReaded += step;
+                totalRead += step;
                 dataIndex += 2;
 
                 // Progress is based on stream position from the selection start, 0 to 100.

@@ -132,9 +132,9 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Primitives
                 {
                     // The last 1024 frames of data1 and the first 1024 of data2 are averaged and
                     // written to both. Each array must hold at least WinSize * channels floats.
-                    float meandle = (data1[(i + WinSize / 2) * channels + chan] + data2[i * channels + chan]) / 2;
-                    data1[(i + WinSize / 2) * channels + chan] = meandle;
-                    data2[i * channels + chan] = meandle;
+                    float mean = (data1[(i + WinSize / 2) * channels + chan] + data2[i * channels + chan]) / 2;
+                    data1[(i + WinSize / 2) * channels + chan] = mean;
+                    data2[i * channels + chan] = mean;
                 }
         }
 
@@ -220,11 +220,11 @@ namespace Minolio.SoundProcessor.Model.AudioEngine.Primitives
                     // 2047. This keeps the spectrum symmetric so the inverse output stays
                     // real-valued.
                     int k = WinSize - j;
-                    float tmpSimple = smoothing[j];
-                    outr[j] *= tmpSimple;
-                    outi[j] *= tmpSimple;
-                    outr[k] *= tmpSimple;
-                    outi[k] *= tmpSimple;
+                    float gain = smoothing[j];
+                    outr[j] *= gain;
+                    outi[j] *= gain;
+                    outr[k] *= gain;
+                    outi[k] *= gain;
                 }
 
                 // выполняем обратное преобразование фурье.
