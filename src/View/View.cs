@@ -37,7 +37,7 @@ namespace Minolio.SoundProcessor.View {
     private AboutDialog aboutDialog = new AboutDialog();
     private Model.Model model = null;
 
-    #endregion;
+    #endregion
 
     #region constructors
     /// <summary>
@@ -256,7 +256,7 @@ namespace Minolio.SoundProcessor.View {
         nrButton.Image = Resources.icon_ok_sign_16;
         // Normalises the trackbar position to 0..1. With Minimum 0, Maximum 10 and Value 3, the
         // level is 0.3. Minimum equal to Maximum would divide by zero.
-        model.NoiseRemoval(true, (float)(nrTrackBar.Value - nrTrackBar.Minimum) / (float)(nrTrackBar.Maximum - nrTrackBar.Minimum));
+        model.NoiseRemoval(true, (float)(nrTrackBar.Value - nrTrackBar.Minimum) / (nrTrackBar.Maximum - nrTrackBar.Minimum));
       }
     }
 
@@ -265,7 +265,7 @@ namespace Minolio.SoundProcessor.View {
       EventArgs e) {
       nrButton.Tag = null;
       nrButton.Image = Resources.circle_16;
-      model.NoiseRemoval(false, (float)(nrTrackBar.Value - nrTrackBar.Minimum) / (float)(nrTrackBar.Maximum - nrTrackBar.Minimum));
+      model.NoiseRemoval(false, (float)(nrTrackBar.Value - nrTrackBar.Minimum) / (nrTrackBar.Maximum - nrTrackBar.Minimum));
     }
 
     private void nrTrackBar_ValueChangedByMouse(
@@ -277,7 +277,7 @@ namespace Minolio.SoundProcessor.View {
       var isEnabled = nrButton.Tag != null;
       // A moving slider never switches noise removal on by itself; it stays off unless the button
       // is already enabled and the value is non-zero.
-      model.NoiseRemoval(isEnabled && isNonZero, (float)(nrTrackBar.Value - nrTrackBar.Minimum) / (float)(nrTrackBar.Maximum - nrTrackBar.Minimum));
+      model.NoiseRemoval(isEnabled && isNonZero, (float)(nrTrackBar.Value - nrTrackBar.Minimum) / (nrTrackBar.Maximum - nrTrackBar.Minimum));
     }
 
     /// <summary>
@@ -441,10 +441,10 @@ namespace Minolio.SoundProcessor.View {
         // exactly the "open log file" caption.
         aboutDialog.Links.Links.Clear();
         aboutDialog.Links.Text = "";
-        var openblanklink = aboutDialog.Links.Text.Length;
+        var linkStart = aboutDialog.Links.Text.Length;
         aboutDialog.Links.Text += model.Resources.Strings[model.Culture].V_OpenLogFile;
-        aboutDialog.Links.Links.Add(openblanklink, aboutDialog.Links.Text.Length - openblanklink, model.Settings.LogFilePath);
-        openblanklink = aboutDialog.Links.Text.Length;
+        aboutDialog.Links.Links.Add(linkStart, aboutDialog.Links.Text.Length - linkStart, model.Settings.LogFilePath);
+        linkStart = aboutDialog.Links.Text.Length;
         aboutDialog.Text = model.Resources.Strings[model.Culture].V_AboutMinolioSoundProcessor;
         aboutDialog.CloseButton.Text = model.Resources.Strings[model.Culture].V_Close;
         aboutDialog.TextContainer.Text = string.Format(

@@ -23,12 +23,12 @@ namespace Minolio.SoundProcessor.View.Components
             StartPosition = FormStartPosition.CenterScreen;
 
             Table = new ListView();
-            ColumnHeader h1 = new ColumnHeader();
-            h1.Width = 140;
-            ColumnHeader h2 = new ColumnHeader();
-            h2.Width = 180;
-            Table.Columns.Add(h1);
-            Table.Columns.Add(h2);
+            ColumnHeader propertyColumn = new ColumnHeader();
+            propertyColumn.Width = 140;
+            ColumnHeader valueColumn = new ColumnHeader();
+            valueColumn.Width = 180;
+            Table.Columns.Add(propertyColumn);
+            Table.Columns.Add(valueColumn);
             // Whole-row selection, one row at a time, and no sorting from header clicks.
             Table.FullRowSelect = true;
             Table.HeaderStyle = ColumnHeaderStyle.Nonclickable;

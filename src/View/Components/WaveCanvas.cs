@@ -81,14 +81,14 @@ namespace Minolio.SoundProcessor.View.Components
 			DeinitTool();
 			
 			InitTool(Tool.Lines);
-			Single time2=0.0f;
-			Single peak12=0.0f;
-			Single peak21=0.0f;
+			Single prevTime=0.0f;
+			Single prevY1=0.0f;
+			Single prevY2=0.0f;
 			Single y1;
 			Single y2;
 			// Each channel gets an equal band, e.g. two channels split into bands of height 1
 			// centred at 0.5 and -0.5.
-			Single h=2.0f / peaks.Count;
+			Single bandHeight=2.0f / peaks.Count;
 			
 			for(Int32 channelNumber=0; channelNumber < peaks.Count; channelNumber++)
 			{
@@ -96,7 +96,7 @@ namespace Minolio.SoundProcessor.View.Components
 				{
 					// Each array holds min/max pairs, so the last pair lands at time 1; a single
 					// pair stays at time 0.
-					Single time=(Single)framesNumber / (Single)Math.Max(peaks[channelNumber].Length - 2, 1);
+					Single time=(Single)framesNumber / Math.Max(peaks[channelNumber].Length - 2, 1);
 					
 					if(time >= start && time <= stop)
 					{
@@ -107,8 +107,8 @@ namespace Minolio.SoundProcessor.View.Components
 						SetPenColor(WaveColor);
 					}
 					
-					y1=peaks[channelNumber][framesNumber] / peaks.Count + 1.0f - h / 2.0f - h * channelNumber;
-					y2=peaks[channelNumber][framesNumber + 1] / peaks.Count + 1.0f - h / 2.0f - h * channelNumber;
+					y1=peaks[channelNumber][framesNumber] / peaks.Count + 1.0f - bandHeight / 2.0f - bandHeight * channelNumber;
+					y2=peaks[channelNumber][framesNumber + 1] / peaks.Count + 1.0f - bandHeight / 2.0f - bandHeight * channelNumber;
 					Draw(time, y1);
 					Draw(time, y2);
 					
@@ -116,27 +116,27 @@ namespace Minolio.SoundProcessor.View.Components
 					// between pairs are closed.
 					if(time != 0.0f)
 					{
-						Draw(time2, peak21);
+						Draw(prevTime, prevY2);
 						Draw(time, y2);
 						
-						if(peak12 > y2)
+						if(prevY1 > y2)
 						{
-							Draw(time2, peak12);
+							Draw(prevTime, prevY1);
 							Draw(time, y2);
 						}
 
-						if(peak21 < y1)
+						if(prevY2 < y1)
 						{
-							Draw(time2, peak21);
+							Draw(prevTime, prevY2);
 							Draw(time, y1);
 						}
 					}
 					
 					// Values carry over between channels; a new channel restarts at time 0, which
 					// skips the link.
-					time2=time;
-					peak12=y1;
-					peak21=y2;
+					prevTime=time;
+					prevY1=y1;
+					prevY2=y2;
 				}
 			}
 			
@@ -148,8 +148,8 @@ namespace Minolio.SoundProcessor.View.Components
 			// Black separators between channel bands, one fewer than the number of channels.
 			for(Int32 channelNumber=0; channelNumber < peaks.Count - 1; channelNumber++)
 			{
-				Draw(0.0f, 1.0f - h - h * channelNumber);
-				Draw(1.0f, 1.0f - h - h * channelNumber);
+				Draw(0.0f, 1.0f - bandHeight - bandHeight * channelNumber);
+				Draw(1.0f, 1.0f - bandHeight - bandHeight * channelNumber);
 			}
 			
 			DeinitTool();
@@ -160,15 +160,14 @@ namespace Minolio.SoundProcessor.View.Components
 			// Grey zero line through the centre of each band.
 			for(Int32 channelNumber=0; channelNumber < peaks.Count; channelNumber++)
 			{
-				Draw(0.0f, 1.0f - h / 2.0f - h * channelNumber);
-				Draw(1.0f, 1.0f - h / 2.0f - h * channelNumber);
+				Draw(0.0f, 1.0f - bandHeight / 2.0f - bandHeight * channelNumber);
+				Draw(1.0f, 1.0f - bandHeight / 2.0f - bandHeight * channelNumber);
 			}
 			
 			DeinitTool();
 			DeinitDrawing();
 		}
 		
-		//Новые методы
 		public void DrawPeaks(List<Single[]> peaks)
 		{
 			// Null input keeps the current peaks; the overload that also sets a color does not

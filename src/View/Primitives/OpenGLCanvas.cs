@@ -302,8 +302,8 @@ namespace Minolio.SoundProcessor.View.Primitives
             glLoadIdentity();                 // load identity matrix
             // Larger side over smaller side, so the ratio is never below 1; for the default
             // 100x208 it is 2.08.
-            float ar = (Width <= Height) ? ((Height / (float)Width)) : ((Width / (float)Height));
-            gluPerspective(45, ar, 0.01, 10000.0); // FOV,AspectRatio,NearClip,FarClip
+            float aspect = (Width <= Height) ? ((Height / (float)Width)) : ((Width / (float)Height));
+            gluPerspective(45, aspect, 0.01, 10000.0); // FOV,AspectRatio,NearClip,FarClip
 
             wglMakeCurrent(IntPtr.Zero, IntPtr.Zero);
         }
@@ -324,12 +324,8 @@ namespace Minolio.SoundProcessor.View.Primitives
         {
             wglMakeCurrent(hDC, hRC);
 
-            byte r_initbg = backColor.R,
-                 g_initbg = backColor.G,
-                 b_initbg = backColor.B,
-                 a_initbg = backColor.A;
             // Bytes become the 0..1 range, e.g. 255 gives 1.0 and 128 about 0.502.
-            glClearColor(r_initbg / 255f, g_initbg / 255f, b_initbg / 255f, a_initbg / 255f);	// bg color
+            glClearColor(backColor.R / 255f, backColor.G / 255f, backColor.B / 255f, backColor.A / 255f);	// bg color
             // Clears both the colour and the depth buffers.
             glClear(0x4000 | 0x100);
             glMatrixMode(0x0DD2);
@@ -344,10 +340,7 @@ namespace Minolio.SoundProcessor.View.Primitives
 
         public void SetPenColor(Color penColor)
         {
-            byte r = penColor.R,
-                 g = penColor.G,
-                 b = penColor.B;
-            glColor3ub(r, g, b);
+            glColor3ub(penColor.R, penColor.G, penColor.B);
         }
 
         public void Draw(float x, float y)

@@ -72,13 +72,13 @@ namespace Minolio.SoundProcessor.View.Primitives {
 
       int labelsCount = 1;
       double labelsStep = width;
-      // Despite its name, this is seconds per pixel. For 600 s over 600 px it is 1.
-      double pxPerSecond = (stop - start) / width;
+      // For 600 s over 600 px it is 1.
+      double secondsPerPixel = (stop - start) / width;
       foreach(var curr in largeTimeSteps) {
         // Picks the first step, in seconds, that is wider than one label. With a label 60 px wide
         // at 1 s/px it needs more than 60 s, so 300 s is chosen. If no step fits, the defaults
         // stay at one label with a step of width seconds.
-        if(textSize.Width * pxPerSecond < curr) {
+        if(textSize.Width * secondsPerPixel < curr) {
           labelsStep = curr;
           labelsCount = (int)((stop - start) / curr);
           if(labelsCount == 0) {
@@ -88,10 +88,10 @@ namespace Minolio.SoundProcessor.View.Primitives {
           break;
         }
       }
-      var dsLabelsStep = (float)(labelsStep / pxPerSecond);
+      var labelsStepWidth = (float)(labelsStep / secondsPerPixel);
       // The first label is rounded up to a multiple of the step. Start 70 with step 60 gives 120.
       var labelValue = ((int)Math.Ceiling(start / labelsStep)) * labelsStep;
-      var x = (float)((labelValue - start) / pxPerSecond);
+      var x = (float)((labelValue - start) / secondsPerPixel);
       // Draws one label more than fits so the interval is covered after rounding. Labels that
       // would run past the right edge keep their tick but skip the text.
       for(float i = 0; i < labelsCount + 1; i++) {
@@ -102,7 +102,7 @@ namespace Minolio.SoundProcessor.View.Primitives {
         if(labelRect.Right <= width)
           g.DrawString(labelText, font, Brushes.Black, labelRect);
         labelValue += labelsStep;
-        x += dsLabelsStep;
+        x += labelsStepWidth;
       }
     }
     #endregion
