@@ -390,28 +390,28 @@ namespace Minolio.SoundProcessor
         /// Load form settings from settings file
         /// </summary>
         /// <param name="path">full config file path</param>
-        public void Open1(string path)
+        public void OpenConfig(string path)
         {
-            XmlDocument x = new XmlDocument();
+            XmlDocument document = new XmlDocument();
             // With a null resolver, no external DTD or entity is fetched while loading.
-            x.XmlResolver = null;
-            x.Load(path);
+            document.XmlResolver = null;
+            document.Load(path);
 
             // load state (normal, full-screen, minimized)
-            FormWindowState s = (FormWindowState)Convert.ToInt32(x.GetElementsByTagName("MainWindowState")[0].InnerText);
-            if (s != FormWindowState.Minimized)
+            FormWindowState state = (FormWindowState)Convert.ToInt32(document.GetElementsByTagName("MainWindowState")[0].InnerText);
+            if (state != FormWindowState.Minimized)
             {
-                this.WindowState = s;
+                this.WindowState = state;
             }
             // load size and position
             if (this.WindowState != FormWindowState.Maximized)
             {
                 // The first two child nodes are read as X and Y, and as width and height below, by
-                // position. This order must match the one Save1 writes. A file without one of
+                // position. This order must match the one SaveConfig writes. A file without one of
                 // these elements throws.
-                XmlNodeList nodeList = x.GetElementsByTagName("MainWindowPosition")[0].ChildNodes;
+                XmlNodeList nodeList = document.GetElementsByTagName("MainWindowPosition")[0].ChildNodes;
                 this.Location = new Point(Convert.ToInt32(nodeList[0].InnerText), Convert.ToInt32(nodeList[1].InnerText));
-                nodeList = x.GetElementsByTagName("MainWindowSize")[0].ChildNodes;
+                nodeList = document.GetElementsByTagName("MainWindowSize")[0].ChildNodes;
                 this.Size = new Size(Convert.ToInt32(nodeList[0].InnerText), Convert.ToInt32(nodeList[1].InnerText));
             }
             // The language is taken from the application settings, not from this file.
@@ -422,7 +422,7 @@ namespace Minolio.SoundProcessor
         /// Save settings to a specified path
         /// </summary>
         /// <param name="path">Full saving path</param>
-        public void Save1(string path)
+        public void SaveConfig(string path)
         {
             int x, y, w, h;
             XmlDocument xmldoc = new XmlDocument();

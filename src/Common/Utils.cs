@@ -70,8 +70,7 @@ namespace Minolio.SoundProcessor.Common {
 
 						// A null provider uses the current culture, which is harmless for this
 						// all-digit format.
-						var date = DateTime.ParseExact(dateStr, "yyyyMMddHHmmss", null);
-						return date;
+						return DateTime.ParseExact(dateStr, "yyyyMMddHHmmss", null);
 					}
 					catch (Exception exc) {
 						log.Warn(String.Format("Can't parse \"{0}\" using \"{1}\" pattern", fileName, pattern), exc);
@@ -87,24 +86,19 @@ namespace Minolio.SoundProcessor.Common {
 			if (initialDate == null) return "";
 
 			var date = initialDate.Value + TimeSpan.FromSeconds(seconds);
-			var result = date.ToString("HH:mm:ss dd MMMM yyyy", culture);
-
-			return result;
+			return date.ToString("HH:mm:ss dd MMMM yyyy", culture);
 		}
 
 		public static string SecondsToRelativeTimeString(double seconds) {
 			var date = new DateTime();
 			date += TimeSpan.FromSeconds(seconds);
 			// Only time of day is shown, so durations of 24 hours or more wrap to 00:00:00.
-			var result = date.ToString("HH:mm:ss");
-
-			return result;
+			return date.ToString("HH:mm:ss");
 		}
 
 		public static double SamplesToSeconds(long samples, int channels, int sampleRate) {
 			// Samples are interleaved: 88200 stereo samples at 44100 Hz give 1 s.
-			double seconds = ((double)samples / channels / sampleRate);
-			return seconds;
+			return (double)samples / channels / sampleRate;
 		}
 
 

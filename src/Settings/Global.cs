@@ -30,9 +30,9 @@ namespace Minolio.SoundProcessor.Settings
             // the files are added after it.
             var languageFiles = Directory.GetFiles(AppDir + "\\languages\\");
             Languages.Add(Language.Create(Resources.English));
-            foreach (var fileDir in languageFiles)
+            foreach (var languageFile in languageFiles)
             {
-                Languages.Add(Language.Open(fileDir));
+                Languages.Add(Language.Open(languageFile));
             }
             // A saved index can point past the languages now found, so it falls back to English.
             if (LanguageIndex >= Languages.Count)

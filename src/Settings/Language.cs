@@ -241,8 +241,7 @@ namespace Minolio.SoundProcessor.Settings
         public static Language Create(string xml)
         {
             var serializer = new XmlSerializer(typeof(Language));
-            var lang = (Language) serializer.Deserialize(new StringReader(xml));
-            return lang;
+            return (Language) serializer.Deserialize(new StringReader(xml));
         }
 
         public static Language Open(string path)
@@ -252,8 +251,7 @@ namespace Minolio.SoundProcessor.Settings
             try
             {
                 var serializer = new XmlSerializer(typeof (Language));
-                var lang = (Language) serializer.Deserialize(XmlReader.Create(fs));
-                return lang;
+                return (Language) serializer.Deserialize(XmlReader.Create(fs));
             }
             finally
             {

@@ -55,30 +55,30 @@ namespace Minolio.SoundProcessor.Settings
             // reference.
             XmlNodeList presets = document.GetElementsByTagName("Presets")[0].ChildNodes;
 
-            foreach (XmlNode i in presets)
+            foreach (XmlNode presetNode in presets)
             {
-                Preset preset = new Preset(i.ChildNodes[0].InnerText);
+                Preset preset = new Preset(presetNode.ChildNodes[0].InnerText);
 
-                preset.CutOffFruquency = System.Convert.ToInt32(i.ChildNodes[1].InnerText);
+                preset.CutOffFruquency = System.Convert.ToInt32(presetNode.ChildNodes[1].InnerText);
                 // Convert and ToString both use the current culture, so a file round-trips only
                 // under the same decimal separator. For example, 0.5 is written as "0,5" under a
                 // comma culture.
-                preset.NRLevel = (float)System.Convert.ToDouble(i.ChildNodes[2].InnerText);
-                preset.AGCMinLevel = (float)System.Convert.ToDouble(i.ChildNodes[3].InnerText);
-                preset.CompressorThreshold = (float)System.Convert.ToDouble(i.ChildNodes[4].InnerText);
-                XmlNodeList l = i.ChildNodes[5].ChildNodes;
+                preset.NRLevel = (float)System.Convert.ToDouble(presetNode.ChildNodes[2].InnerText);
+                preset.AGCMinLevel = (float)System.Convert.ToDouble(presetNode.ChildNodes[3].InnerText);
+                preset.CompressorThreshold = (float)System.Convert.ToDouble(presetNode.ChildNodes[4].InnerText);
+                XmlNodeList gainNodes = presetNode.ChildNodes[5].ChildNodes;
 
                 // Gains come from every EQ child in document order. The Gain0, Gain1 names are
                 // ignored, and the count is whatever the file holds.
-                foreach (XmlNode j in l)
+                foreach (XmlNode gainNode in gainNodes)
                 {
                     // Gains parse as integers, so a fractional value throws.
-                    preset.Gains.Add(System.Convert.ToInt32(j.InnerText));
+                    preset.Gains.Add(System.Convert.ToInt32(gainNode.InnerText));
                 }
 
-                preset.DirectionControl = System.Convert.ToInt32(i.ChildNodes[6].InnerText);
-                preset.DirectionControlAlpha = System.Convert.ToInt32(i.ChildNodes[7].InnerText);
-                preset.MixerStatus = System.Convert.ToInt32(i.ChildNodes[8].InnerText);
+                preset.DirectionControl = System.Convert.ToInt32(presetNode.ChildNodes[6].InnerText);
+                preset.DirectionControlAlpha = System.Convert.ToInt32(presetNode.ChildNodes[7].InnerText);
+                preset.MixerStatus = System.Convert.ToInt32(presetNode.ChildNodes[8].InnerText);
 
                 container.Add(preset);
             }
