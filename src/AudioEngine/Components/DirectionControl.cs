@@ -305,7 +305,7 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
 
         /// <summary>
         /// Delays each channel by a channel-dependent number of frames. For shift &gt; 0, channel
-        /// i2 is delayed by i2 * shift. Otherwise it is delayed by (channels - 1 - i2) * |shift|,
+        /// c is delayed by c * shift. Otherwise it is delayed by (channels - 1 - c) * |shift|,
         /// so the opposite end of the array gets the longest delay. The whole part of the delay
         /// moves frames, and the fractional part t is applied by linear interpolation. Frames
         /// pushed past the block end go to lastBlocks / lastBlock. The start of the block is filled
@@ -327,9 +327,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             double t;
             if (shift > 0)
             {
-                for (int i2 = 0; i2 < channels; i2++)
+                for (int c = 0; c < channels; c++)
                 {
-                    double x = i2 * shift;
+                    double x = c * shift;
                     int ix = (int)x;
                     // Modulo by the whole part gives the fraction. For x = 3.2, ix = 3 and t =
                     // 0.2. When x < 1, t is x itself.
@@ -343,38 +343,38 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                         // never exceeds blockLen, because the largest delay is (channels - 1) *
                         // maxShift.
                         for (int j = blockLen - 1 - ix; j >= 0; j--)
-                            lastBlocks8[(j + ix) * channels + i2] = lastBlocks8[j * channels + i2];
+                            lastBlocks8[(j + ix) * channels + c] = lastBlocks8[j * channels + c];
                         for (int j = len - 1; j >= 0; j--)
                         {
                             if (j + ix >= len)
-                                lastBlocks8[(j + ix - len) * channels + i2] = data[j * channels + i2];
+                                lastBlocks8[(j + ix - len) * channels + c] = data[j * channels + c];
                             else
-                                data[(j + ix) * channels + i2] = data[j * channels + i2];
+                                data[(j + ix) * channels + c] = data[j * channels + c];
                             if (j < ix)
-                                data[j * channels + i2] = prevBlocks8[j * channels + i2];
+                                data[j * channels + c] = prevBlocks8[j * channels + c];
                         }
                     }
-                    lastBlock8[i2] = data[(len - 1) * channels + i2];
+                    lastBlock8[c] = data[(len - 1) * channels + c];
                     // One more frame of delay, using prevBlock for the first frame, followed by
                     // interpolation toward the next frame by 1 - t. Together these give a delay of
                     // ix + t frames.
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] = data[(j - 1) * channels + i2];
+                        data[j * channels + c] = data[(j - 1) * channels + c];
                     }
-                    data[i2] = prevBlock8[i2];
+                    data[c] = prevBlock8[c];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (byte)Math.Round((1 - t) * (data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + c] += (byte)Math.Round((1 - t) * (data[(j + 1) * channels + c] - data[j * channels + c]));
                     }
-                    data[(len - 1) * channels + i2] += (byte)Math.Round((1 - t) * (lastBlock8[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + c] += (byte)Math.Round((1 - t) * (lastBlock8[c] - data[(len - 1) * channels + c]));
                 }
             }
             else
             {
-                for (int i2 = 0; i2 < channels; i2++)
+                for (int c = 0; c < channels; c++)
                 {
-                    double x = Math.Abs(i2 - (channels - 1)) * -shift;
+                    double x = Math.Abs(c - (channels - 1)) * -shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -383,25 +383,25 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     if (ix != 0)
                     {
                         for (int j = blockLen - 1 - ix; j >= 0; j--)
-                            lastBlocks8[(j + ix) * channels + i2] = lastBlocks8[j * channels + i2];
+                            lastBlocks8[(j + ix) * channels + c] = lastBlocks8[j * channels + c];
                         for (int j = len - 1; j >= 0; j--)
                         {
                             if (j + ix >= len)
-                                lastBlocks8[(j + ix - len) * channels + i2] = data[j * channels + i2];
+                                lastBlocks8[(j + ix - len) * channels + c] = data[j * channels + c];
                             else
-                                data[(j + ix) * channels + i2] = data[j * channels + i2];
+                                data[(j + ix) * channels + c] = data[j * channels + c];
                             if (j < ix)
-                                data[j * channels + i2] = prevBlocks8[j * channels + i2];
+                                data[j * channels + c] = prevBlocks8[j * channels + c];
                         }
                     }
-                    lastBlock8[i2] = data[(len - 1) * channels + i2];
+                    lastBlock8[c] = data[(len - 1) * channels + c];
                     // Here the interpolation is between each frame and the one before it.
                     // prevBlock supplies the neighbour of the first frame.
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] += (byte)Math.Round(t * (data[(j - 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + c] += (byte)Math.Round(t * (data[(j - 1) * channels + c] - data[j * channels + c]));
                     }
-                    data[i2] += (byte)Math.Round(t * (prevBlock8[i2] - data[i2]));
+                    data[c] += (byte)Math.Round(t * (prevBlock8[c] - data[c]));
                 }
             }
         }
@@ -448,9 +448,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             double t;
             if (shift > 0)
             {
-                for (int i2 = 0; i2 < channels; i2++)
+                for (int c = 0; c < channels; c++)
                 {
-                    double x = i2 * shift;
+                    double x = c * shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -459,35 +459,35 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     if (ix != 0)
                     {
                         for (int j = blockLen - 1 - ix; j >= 0; j--)
-                            lastBlocks16[(j + ix) * channels + i2] = lastBlocks16[j * channels + i2];
+                            lastBlocks16[(j + ix) * channels + c] = lastBlocks16[j * channels + c];
                         for (int j = len - 1; j >= 0; j--)
                         {
                             if (j + ix >= len)
-                                lastBlocks16[(j + ix - len) * channels + i2] = data[j * channels + i2];
+                                lastBlocks16[(j + ix - len) * channels + c] = data[j * channels + c];
                             else
-                                data[(j + ix) * channels + i2] = data[j * channels + i2];
+                                data[(j + ix) * channels + c] = data[j * channels + c];
                             if (j < ix)
-                                data[j * channels + i2] = prevBlocks16[j * channels + i2];
+                                data[j * channels + c] = prevBlocks16[j * channels + c];
                         }
                     }
-                    lastBlock16[i2] = data[(len - 1) * channels + i2];
+                    lastBlock16[c] = data[(len - 1) * channels + c];
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] = data[(j - 1) * channels + i2];
+                        data[j * channels + c] = data[(j - 1) * channels + c];
                     }
-                    data[i2] = prevBlock16[i2];
+                    data[c] = prevBlock16[c];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (short)Math.Round((1 - t) * (data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + c] += (short)Math.Round((1 - t) * (data[(j + 1) * channels + c] - data[j * channels + c]));
                     }
-                    data[(len - 1) * channels + i2] += (short)Math.Round((1 - t) * (lastBlock16[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + c] += (short)Math.Round((1 - t) * (lastBlock16[c] - data[(len - 1) * channels + c]));
                 }
             }
             else
             {
-                for (int i2 = 0; i2 < channels; i2++)
+                for (int c = 0; c < channels; c++)
                 {
-                    double x = Math.Abs(i2 - (channels - 1)) * -shift;
+                    double x = Math.Abs(c - (channels - 1)) * -shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -496,23 +496,23 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     if (ix != 0)
                     {
                         for (int j = blockLen - 1 - ix; j >= 0; j--)
-                            lastBlocks16[(j + ix) * channels + i2] = lastBlocks16[j * channels + i2];
+                            lastBlocks16[(j + ix) * channels + c] = lastBlocks16[j * channels + c];
                         for (int j = len - 1; j >= 0; j--)
                         {
                             if (j + ix >= len)
-                                lastBlocks16[(j + ix - len) * channels + i2] = data[j * channels + i2];
+                                lastBlocks16[(j + ix - len) * channels + c] = data[j * channels + c];
                             else
-                                data[(j + ix) * channels + i2] = data[j * channels + i2];
+                                data[(j + ix) * channels + c] = data[j * channels + c];
                             if (j < ix)
-                                data[j * channels + i2] = prevBlocks16[j * channels + i2];
+                                data[j * channels + c] = prevBlocks16[j * channels + c];
                         }
                     }
-                    lastBlock16[i2] = data[(len - 1) * channels + i2];
+                    lastBlock16[c] = data[(len - 1) * channels + c];
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] += (short)Math.Round(t * (data[(j - 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + c] += (short)Math.Round(t * (data[(j - 1) * channels + c] - data[j * channels + c]));
                     }
-                    data[i2] += (short)Math.Round(t * (prevBlock16[i2] - data[i2]));
+                    data[c] += (short)Math.Round(t * (prevBlock16[c] - data[c]));
                 }
             }
         }
@@ -560,9 +560,9 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
             double t;
             if (shift > 0)
             {
-                for (int i2 = 0; i2 < channels; i2++)
+                for (int c = 0; c < channels; c++)
                 {
-                    double x = i2 * shift;
+                    double x = c * shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -571,35 +571,35 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     if (ix != 0)
                     {
                         for (int j = blockLen - 1 - ix; j >= 0; j--)
-                            lastBlocks32[(j + ix) * channels + i2] = lastBlocks32[j * channels + i2];
+                            lastBlocks32[(j + ix) * channels + c] = lastBlocks32[j * channels + c];
                         for (int j = len - 1; j >= 0; j--)
                         {
                             if (j + ix >= len)
-                                lastBlocks32[(j + ix - len) * channels + i2] = data[j * channels + i2];
+                                lastBlocks32[(j + ix - len) * channels + c] = data[j * channels + c];
                             else
-                                data[(j + ix) * channels + i2] = data[j * channels + i2];
+                                data[(j + ix) * channels + c] = data[j * channels + c];
                             if (j < ix)
-                                data[j * channels + i2] = prevBlocks32[j * channels + i2];
+                                data[j * channels + c] = prevBlocks32[j * channels + c];
                         }
                     }
-                    lastBlock32[i2] = data[(len - 1) * channels + i2];
+                    lastBlock32[c] = data[(len - 1) * channels + c];
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] = data[(j - 1) * channels + i2];
+                        data[j * channels + c] = data[(j - 1) * channels + c];
                     }
-                    data[i2] = prevBlock32[i2];
+                    data[c] = prevBlock32[c];
                     for (int j = 0; j < len - 1; j++)
                     {
-                        data[j * channels + i2] += (float)((1 - t) * (data[(j + 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + c] += (float)((1 - t) * (data[(j + 1) * channels + c] - data[j * channels + c]));
                     }
-                    data[(len - 1) * channels + i2] += (float)((1 - t) * (lastBlock32[i2] - data[(len - 1) * channels + i2]));
+                    data[(len - 1) * channels + c] += (float)((1 - t) * (lastBlock32[c] - data[(len - 1) * channels + c]));
                 }
             }
             else
             {
-                for (int i2 = 0; i2 < channels; i2++)
+                for (int c = 0; c < channels; c++)
                 {
-                    double x = Math.Abs(i2 - (channels - 1)) * -shift;
+                    double x = Math.Abs(c - (channels - 1)) * -shift;
                     int ix = (int)x;
                     if (ix != 0)
                         t = x % ix;
@@ -608,23 +608,23 @@ namespace Minolio.SoundProcessor.AudioEngine.Components
                     if (ix != 0)
                     {
                         for (int j = blockLen - 1 - ix; j >= 0; j--)
-                            lastBlocks32[(j + ix) * channels + i2] = lastBlocks32[j * channels + i2];
+                            lastBlocks32[(j + ix) * channels + c] = lastBlocks32[j * channels + c];
                         for (int j = len - 1; j >= 0; j--)
                         {
                             if (j + ix >= len)
-                                lastBlocks32[(j + ix - len) * channels + i2] = data[j * channels + i2];
+                                lastBlocks32[(j + ix - len) * channels + c] = data[j * channels + c];
                             else
-                                data[(j + ix) * channels + i2] = data[j * channels + i2];
+                                data[(j + ix) * channels + c] = data[j * channels + c];
                             if (j < ix)
-                                data[j * channels + i2] = prevBlocks32[j * channels + i2];
+                                data[j * channels + c] = prevBlocks32[j * channels + c];
                         }
                     }
-                    lastBlock32[i2] = data[(len - 1) * channels + i2];
+                    lastBlock32[c] = data[(len - 1) * channels + c];
                     for (int j = len - 1; j > 0; j--)
                     {
-                        data[j * channels + i2] += (float)(t * (data[(j - 1) * channels + i2] - data[j * channels + i2]));
+                        data[j * channels + c] += (float)(t * (data[(j - 1) * channels + c] - data[j * channels + c]));
                     }
-                    data[i2] += (float)(t * (prevBlock32[i2] - data[i2]));
+                    data[c] += (float)(t * (prevBlock32[c] - data[c]));
                 }
             }
         }
