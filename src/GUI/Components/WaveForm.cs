@@ -33,7 +33,7 @@ namespace Minolio.SoundProcessor.GUI.Components
         private double seconds;
         public string dateFormat;
         private ContextMenuStrip selectionMenu;
-        private BackgroundWorker thread;
+        private BackgroundWorker worker;
         private AxisCanvasTemplate axisCanvas;
         private WaveCanvas waveCanvas;
         private Timer updater;
@@ -70,7 +70,7 @@ namespace Minolio.SoundProcessor.GUI.Components
         {
             get
             {
-                return thread.IsBusy || drawingFlag || savingFlag || recognitionFlag;
+                return worker.IsBusy || drawingFlag || savingFlag || recognitionFlag;
             }
         }
 
@@ -130,10 +130,10 @@ namespace Minolio.SoundProcessor.GUI.Components
             label.Text = startDate.ToString(dateFormat) + " - " + stopDate.ToString(dateFormat);
             stopWatch.Text = startDate.ToString(dateFormat);
             peaks = new Peaks(audioEnvironment, sourceIndex, sourceCount);
-            thread = new BackgroundWorker();
+            worker = new BackgroundWorker();
             // DoWork picks the job from the flags. Exactly one flag must be set; any other
             // combination makes the worker finish without doing anything.
-            thread.DoWork += new DoWorkEventHandler(
+            worker.DoWork += new DoWorkEventHandler(
                 (object sender, DoWorkEventArgs e) =>
                 {
                     if (drawingFlag && !savingFlag && !recognitionFlag)
@@ -423,7 +423,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                 - axisCanvas.Minimum)).ToString(dateFormat);
 
             // While a job runs, its progress is shown as a selection from 0 to the fraction done.
-            if (thread.IsBusy)
+            if (worker.IsBusy)
             {
                 if (drawingFlag)
                 {
@@ -661,7 +661,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                 savingFlag = false;
                 drawingFlag = true;
                 waveCanvas.Mode = WaveCanvas.WaveCanvasMode.Drawing;
-                thread.RunWorkerAsync();
+                worker.RunWorkerAsync();
             }
         }
 
@@ -682,7 +682,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                 drawingFlag = false;
                 savingFlag = true;
                 waveCanvas.Mode = WaveCanvas.WaveCanvasMode.Saving;
-                thread.RunWorkerAsync(path);
+                worker.RunWorkerAsync(path);
             }
         }
 
@@ -701,7 +701,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                 drawingFlag = false;
                 recognitionFlag = true;
                 waveCanvas.Mode = WaveCanvas.WaveCanvasMode.Recognition;
-                thread.RunWorkerAsync();
+                worker.RunWorkerAsync();
             }
         }
 
@@ -736,7 +736,7 @@ namespace Minolio.SoundProcessor.GUI.Components
                 Parent.Controls.Remove(this);
             }
 
-            if (thread.IsBusy)
+            if (worker.IsBusy)
             {
                 if (drawingFlag)
                 {
@@ -753,7 +753,7 @@ namespace Minolio.SoundProcessor.GUI.Components
             }
             // The timer is stopped before disposal so that no tick touches disposed controls.
             updater.Stop();
-            // Dispose suppresses the finalizer, so the environment is released here, on the UI thread.
+            // Dispose suppresses the finalizer, so the environment is released here, on the UI worker.
             Global.MainWindow.commentsTool1.Deactivate(audioEnvironment);
             base.Dispose();
         }
