@@ -753,7 +753,7 @@ namespace Minolio.SoundProcessor.GUI.Components
             }
             // The timer is stopped before disposal so that no tick touches disposed controls.
             updater.Stop();
-            // Dispose suppresses the finalizer, so the environment is released here, on the UI worker.
+            // Dispose suppresses the finalizer, so the environment is released here, on the UI thread.
             Global.MainWindow.commentsTool1.Deactivate(audioEnvironment);
             base.Dispose();
         }
